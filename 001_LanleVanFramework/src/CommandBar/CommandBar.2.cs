@@ -1,0 +1,14 @@
+using UnityEngine;
+using LanleVan.Framework.Composition;
+using LanleVan.Framework.InputManagement;
+using LanleVan.Framework.InputManagement.InputListeners;
+
+
+namespace LanleVan.Framework.CommandBar
+{
+	/// <summary>
+	/// Returns whether command bar info should be visible.
+	/// </summary>
+	public delegate bool CommandBarInfoVisibilityCallback();
+
+}

@@ -1,0 +1,12 @@
+using LanleVan.Framework.InputManagement;
+using LanleVan.Framework.Log;
+using UnityEngine;
+using LanleVan.Framework.GameConsole.Methods;
+
+namespace LanleVan.Framework.GameDebug
+{
+	/// <summary>
+	/// Handler that receives application log events.
+	/// </summary>
+	public delegate void ApplicationLogEventHandler(LogEventArgs args);
+}

@@ -1,0 +1,32 @@
+using SystemLog = LanleVan.Framework.Log;
+using Touch = UnityEngine.Touch;
+using Input = UnityEngine.Input;
+
+namespace LanleVan.Framework.InputManagement.InputCollectors
+{
+    public class MultiTouchInputCollector : IInputCollector
+    {
+        private static SystemLog.Notify Log = LanleVan.Framework.Log.Notify.GetInstance(typeof(MultiTouchInputCollector));
+
+        /// <summary>
+        /// Writes each touch into the slot indexed by its fingerId, so inputs must hold at least
+        /// MAX_SIMULTANEOUS_INPUTS entries. Slots with no touch this frame are left untouched.
+        /// </summary>
+        public void CollectInput(ref TrackedInput[] inputs)
+        {
+            Touch[] touches = Input.touches;
+            foreach (Touch t in touches)
+            {
+                // An out-of-range finger id logs a warning and ends collection for this frame, so
+                // touches after it in the array are not stored.
+                if (t.fingerId >= InputHandler.MAX_SIMULTANEOUS_INPUTS)
+                {
+                    Log.Warning("Bad Touch ID: " + t.fingerId);
+                    return;
+                }
+
+                inputs[t.fingerId].SetInput(t);
+            }
+        }
+    }
+}
