@@ -1,5 +1,4 @@
 using UnityEngine;
-using LanleVan.Framework.Composition;
 using LanleVan.Framework.InputManagement;
 using LanleVan.Framework.InputManagement.InputListeners;
 

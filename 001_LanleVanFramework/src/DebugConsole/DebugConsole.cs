@@ -1,7 +1,6 @@
 using LanleVan.Framework.InputManagement;
 using LanleVan.Framework.Log;
 using UnityEngine;
-using LanleVan.Framework.GameConsole.Methods;
 
 namespace LanleVan.Framework.DebugConsole
 {

@@ -1,9 +1,7 @@
 using UnityEngine;
 using LanleVan.Framework.AssetBundles;
 using LanleVan.Framework.AssetBundles.Download;
-using LanleVan.Framework.Edits;
 using LanleVan.Framework.Managers;
-using LanleVan.Framework.GameBase;
 using LanleVan.Framework.Log;
 using LanleVan.Framework.Extensions;
 

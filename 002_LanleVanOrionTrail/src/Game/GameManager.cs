@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 
 using LanleVan.Framework;
-using LanleVan.Framework.Collections;
 using LanleVan.Framework.OnGUI;
 using LanleVan.Framework.Log;
 using LanleVan.Framework.Managers;
@@ -13,11 +12,7 @@ using LanleVan.Framework.State;
 using LanleVan.Framework.Utility;
 
 using LanleVan.OrionTrail.Game;
-using LanleVan.OrionTrail.Exploration;
-using LanleVan.OrionTrail.FTL;
 using LanleVan.OrionTrail.Inventory;
-using LanleVan.OrionTrail.Scene;
-using LanleVan.OrionTrail.System;
 using LanleVan.OrionTrail.Sound;
 using LanleVan.OrionTrail.UI;
 

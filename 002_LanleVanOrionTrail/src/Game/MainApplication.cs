@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using LanleVan.Framework.Sound;
 using LanleVan.Framework.Managers;
-using LanleVan.Framework.UI;
 using LanleVan.OrionTrail.Inventory;
 using UnityEngine;
 using UnityEngine.UI;
@@ -53,14 +52,14 @@ namespace LanleVan.OrionTrail.Game
             // Wait for all manager to report they are done.
             ManagerStatus _status = GlobalManager.CheckStatus();
             // Checks again once per frame until no manager is still initializing.
-            while (_status == ManagerStatus.Initializing)
+            while (_status == ManagerStatus.NotReady)
             {
                 yield return null;
                 _status = GlobalManager.CheckStatus();
             }
 
             // Do any further bootstrapping here
-            if (_status == ManagerStatus.Error)
+            if (_status == ManagerStatus.Failure)
             {
                 // The ready flag stays false here, so the title screen is never requested.
                 Debug.LogError("Manager was not able to initialize");

@@ -8,13 +8,10 @@ using LanleVan.Framework.Managers;
 using LanleVan.Framework.OnGUI;
 using LanleVan.Framework.Log;
 using LanleVan.Framework.Sound;
-using LanleVan.Framework.Collections;
 using LanleVan.Framework.Utility;
 
 using LanleVan.OrionTrail;
-using LanleVan.OrionTrail.System;
 using LanleVan.OrionTrail.UI;
-using LanleVan.OrionTrail.FTL;
 using LanleVan.OrionTrail.Inventory;
 
 namespace LanleVan.OrionTrail.Game

@@ -1,7 +1,6 @@
 using LanleVan.Framework.Utility;
 using UnityEngine;
 using System.Collections.Generic;
-using LanleVan.Framework.Debug;
 namespace LanleVan.OrionTrail.Inventory
 {
     /// <summary>

@@ -7,7 +7,6 @@ using LanleVan.Framework.Managers;
 using LanleVan.Framework.Utility;
 
 using Random = UnityEngine.Random;
-using LanleVan.OrionTrail.GameSettings;
 using LanleVan.OrionTrail.Inventory;
 using LanleVan.OrionTrail.Game;
 

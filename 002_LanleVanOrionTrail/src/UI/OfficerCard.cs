@@ -3,7 +3,6 @@ using System;
 using LanleVan.Framework;
 using LanleVan.Framework.Managers;
 using LanleVan.Framework.Sound;
-using LanleVan.OrionTrail.GameSettings;
 using LanleVan.OrionTrail.Inventory;
 using LanleVan.OrionTrail.Game;
 

@@ -5,7 +5,6 @@ using LanleVan.Framework;
 using LanleVan.Framework.Managers;
 using LanleVan.Framework.Utility;
 
-using LanleVan.OrionTrail.GameSettings;
 using LanleVan.OrionTrail.Inventory;
 using LanleVan.OrionTrail.Game;
 

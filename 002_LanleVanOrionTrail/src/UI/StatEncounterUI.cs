@@ -5,6 +5,7 @@ using LanleVan.Framework.Utility;
 using LanleVan.Framework.Managers;
 using UnityEngine.UI;
 using LanleVan.Framework.Sound;
+using LanleVan.OrionTrail.Game;
 
 namespace LanleVan.OrionTrail.UI
 {
