@@ -76,7 +76,7 @@ namespace UnityEngine
         public bool legacy { get; set; } = true;
         public Bounds localBounds { get; set; }
         public AnimationEvent[] events { get { return _events.ToArray(); } set { _events.Clear(); _events.AddRange(value); } }
-        public void AddEvent(AnimationEvent evt) { _events.Add(evt); _length = Mathf.Max(_length, evt.time); }
+        public void AddEvent(AnimationEvent evt) { _events.Add(evt); }
 
         /// <summary>A curve makes the clip last until its last key.</summary>
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)

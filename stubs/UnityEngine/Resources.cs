@@ -199,10 +199,34 @@ namespace UnityEngine
             data.Remove("$class");
             Object asset = (Object)Activator.CreateInstance(type, true);
             JsonConvert.PopulateObject(data.ToString(), asset, Settings);
+            FillNulls(asset, 0);
             asset.name = name;
             ScriptableObject so = asset as ScriptableObject;
             if (so != null) Engine.SendAssetAwake(so);
             return asset;
+        }
+
+        /// <summary>Unity never leaves a serialized list, array or [Serializable] class null after loading.</summary>
+        private static void FillNulls(object target, int depth)
+        {
+            if (target == null || depth > 7) return;
+            for (Type t = target.GetType(); t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!Engine.IsSerialized(f) || typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(string) || f.FieldType.IsValueType) continue;
+                    object value = f.GetValue(target);
+                    if (value == null)
+                    {
+                        if (f.FieldType.IsArray) value = Array.CreateInstance(f.FieldType.GetElementType(), 0);
+                        else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(f.FieldType);
+                        else if (f.FieldType.IsSerializable && !f.FieldType.IsAbstract && !typeof(Delegate).IsAssignableFrom(f.FieldType)) value = FormatterServices.GetUninitializedObject(f.FieldType);
+                        else continue;
+                        f.SetValue(target, value);
+                    }
+                    if (value is System.Collections.IEnumerable)
+                        foreach (object item in (System.Collections.IEnumerable)value) { if (item != null && !item.GetType().IsValueType && !(item is string) && !(item is Object)) FillNulls(item, depth + 1); }
+                    else FillNulls(value, depth + 1);
+                }
         }
 
         internal static string Write(Object asset)

@@ -35,6 +35,7 @@ namespace UnityEngine
             if (_parent == null) return;
             _parent._children.Remove(this);
             _parent._children.Insert(Mathf.Clamp(index, 0, _parent._children.Count), this);
+            Engine.Changed();
         }
 
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
@@ -58,6 +59,7 @@ namespace UnityEngine
             if (_parent != null) _parent._children.Remove(this); else Engine.RemoveRoot(_gameObject);
             _parent = p;
             if (p != null) p._children.Add(this); else Engine.AddRoot(_gameObject);
+            Engine.Changed();
             if (worldPositionStays)
             {
                 position = pos;

@@ -105,6 +105,22 @@ namespace LanleVan.OrionTrail.Game
 			// Every GameState value needs an entry in the dictionary, or requesting that state has
 			// no class to build.
 			o._fsm = FiniteStateMachine<GameManager, GameState>.GenerateFSM(context, states, GameState.Off);
+
+			// The machine only allows a state to itself until a transition is added, so every path
+			// the game requests is opened here.
+			_fsm.AddTransition(GameState.Off, GameState.Initialization);
+			_fsm.AddTransition(GameState.Initialization, GameState.ShowingTitleScreen);
+			_fsm.AddTransition(GameState.ShowingTitleScreen, GameState.PickingMission);
+			_fsm.AddTransition(GameState.PickingMission, GameState.PickingCaptain);
+			_fsm.AddTransition(GameState.PickingCaptain, GameState.PickingShip);
+			_fsm.AddTransition(GameState.PickingShip, GameState.PickingOfficers);
+			_fsm.AddTransition(GameState.PickingOfficers, GameState.Traveling);
+			_fsm.AddTransition(GameState.Traveling, GameState.Encounter);
+			_fsm.AddTransition(GameState.Encounter, GameState.Traveling);
+			// The mission ends, by success or game over, from an encounter or during travel.
+			_fsm.AddTransition(GameState.Encounter, GameState.GreenlightReminder);
+			_fsm.AddTransition(GameState.Traveling, GameState.GreenlightReminder);
+			_fsm.AddTransition(GameState.GreenlightReminder, GameState.PickingMission);
 		}
 		
 		public void SetTimeScale(float timeScale)

@@ -283,9 +283,8 @@ namespace LanleVan.OrionTrail.Game
                     case MissionGoalType.Fuel:
                         val = BaseSingletonManager<PlayerManager>.Instance.Resources.Fuel;
                         break;
-                    // Crew goals are always scored against 0, because val is never set for this
-                    // case.
                     case MissionGoalType.Crew:
+                        val = BaseSingletonManager<PlayerManager>.Instance.Resources.Crew;
                         break;
                     case MissionGoalType.Hull:
                         val = BaseSingletonManager<PlayerManager>.Instance.CurrentShip.Hull;

@@ -98,8 +98,8 @@ namespace LanleVan.OrionTrail.Inventory
 
         public void Reset()
         {
-            // Copies the list itself, not the CrewStats entries inside it.
-            CurrentStats = new List<CrewStats>(OriginalStats);
+            // Copies the entries too, so stat changes during a mission leave OriginalStats as they were.
+            CurrentStats = OriginalStats.ConvertAll(s => new CrewStats { type = s.type, value = s.value });
         }
     }
 }

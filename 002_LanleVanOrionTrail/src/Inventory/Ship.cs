@@ -94,9 +94,8 @@ namespace LanleVan.OrionTrail.Inventory {
 
 		public void Reset() {
 			Hull = StartingHull;
-			// Copies the list itself, but the CrewStats entries are shared with OriginalStats
-			// unless CrewStats is a value type, so updates may also change the originals.
-			this.CurrentStats = new List<CrewStats>(this.OriginalStats);
+			// Copies the entries too, so stat changes during a mission leave OriginalStats as they were.
+			this.CurrentStats = this.OriginalStats.ConvertAll(s => new CrewStats { type = s.type, value = s.value });
 		}
 	}
 }

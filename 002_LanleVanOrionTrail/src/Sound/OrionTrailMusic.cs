@@ -172,8 +172,9 @@ namespace LanleVan.OrionTrail.Sound
         private void OnGameOver(string reason)
         {
             // Stops any pending clip change so it cannot replace the failure music once the
-            // current track ends.
+            // current track ends, and clears its flag so the next mission can change clips again.
             StopAllCoroutines();
+            _isWaitingForClip = false;
             BaseSingletonManager<SoundManager>.Instance.StopMusic(0);
             PlayMusic(FailureMusic, false, 1f);
         }
@@ -181,6 +182,7 @@ namespace LanleVan.OrionTrail.Sound
         private void OnWin()
         {
             StopAllCoroutines();
+            _isWaitingForClip = false;
             BaseSingletonManager<SoundManager>.Instance.StopMusic(0);
             PlayMusic(SuccessMusic, false, 1f);
         }
