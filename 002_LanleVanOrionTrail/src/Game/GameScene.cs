@@ -299,8 +299,8 @@ namespace LanleVan.OrionTrail.Game
             OrionTrailMusic music = new GameObject("Music").AddComponent<OrionTrailMusic>();
             music.transform.SetParent(scene.transform, false);
             music.OpeningMusic = Silence("Opening", 30f);
-            music.FailureMusic = Silence("Failure", 10f);
-            music.SuccessMusic = Silence("Success", 10f);
+            music.FailureMusic = Silence("Failure", 15f);
+            music.SuccessMusic = Silence("Success", 15f);
             music.TheirContinuingMission = Silence("TheirContinuingMission", 20f);
             music.DefaultMissionSoundCollection = ScriptableObject.CreateInstance<MissionSoundCollection>();
             music.DefaultMissionSoundCollection.IntroClip = Silence("MissionIntro", 20f);
