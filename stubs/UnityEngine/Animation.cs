@@ -216,7 +216,7 @@ namespace UnityEngine
                 if (e.time > before && e.time <= s.time || (before == 0f && e.time == 0f))
                 {
                     e.animationState = s;
-                    _gameObject.SendMessage(e.functionName, e, e.messageOptions);
+                    e.Send(_gameObject);
                 }
             }
             WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;

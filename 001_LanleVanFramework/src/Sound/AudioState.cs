@@ -131,13 +131,14 @@ namespace  LanleVan.Framework.Sound {
 
         /// <summary>
         /// Restarts the clock, so Percent runs from 1 down to 0 over duration, starting from the
-        /// source's current volume.
+        /// source's current volume (taken without the Music volume, which Update applies again).
         /// </summary>
         public void FadeOut(float duration) {
             fadeDirection = -1;      // Fade out
              StartTime = Time.time;
              fadeDuration = duration;
-             TargetVolume = Source.volume;
+             float musicVolume = SoundManager.GetVolume(AudioTypes.Music);
+             TargetVolume = musicVolume > 0 ? Source.volume / musicVolume : 0;
         }
 
         public void Stop() {

@@ -319,8 +319,9 @@ namespace LanleVan.Framework.Sound {
         }
 
         public void FadeToMusic(MusicSequence seq, float position, float time, float targetVolume) {
-            // Matching is by clips, so asking again for the same sequence does not restart it.
-            if (musicStateQueue.GetHeadElement().Sequence.HasSameClips(seq as object)) {
+            // Matching is by clips, so asking again for the same sequence does not restart it
+            // while it plays (a finished one has no clip left).
+            if (musicStateQueue.GetHeadElement().Clip != null && musicStateQueue.GetHeadElement().Sequence.HasSameClips(seq as object)) {
                 Log.Debug("Already playing music " + seq);
                 return;
             }
