@@ -103,7 +103,7 @@ namespace UnityEngine
         /// <summary>URLs the project asked to open, reported on the player's screen.</summary>
         internal static readonly List<string> OpenedUrls = new List<string>();
 
-        public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
+        public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.WindowsPlayer;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool isWebPlayer { get { return false; } }

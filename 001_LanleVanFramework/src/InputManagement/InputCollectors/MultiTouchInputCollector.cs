@@ -10,7 +10,7 @@ namespace LanleVan.Framework.InputManagement.InputCollectors
 
         /// <summary>
         /// Writes each touch into the slot indexed by its fingerId, so inputs must hold at least
-        /// MAX_SIMULTANEOUS_INPUTS entries. Slots with no touch this frame are left untouched.
+        /// InputManager.MAX_INPUTS entries. Slots with no touch this frame are left untouched.
         /// </summary>
         public void CollectInput(ref TrackedInput[] inputs)
         {
@@ -19,7 +19,7 @@ namespace LanleVan.Framework.InputManagement.InputCollectors
             {
                 // An out-of-range finger id logs a warning and ends collection for this frame, so
                 // touches after it in the array are not stored.
-                if (t.fingerId >= InputHandler.MAX_SIMULTANEOUS_INPUTS)
+                if (t.fingerId >= InputManager.MAX_INPUTS)
                 {
                     Log.Warning("Bad Touch ID: " + t.fingerId);
                     return;

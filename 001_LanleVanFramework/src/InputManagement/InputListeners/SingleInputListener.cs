@@ -171,6 +171,7 @@ namespace LanleVan.Framework.InputManagement.InputListeners
                 updater = ActiveProcess;
                 updateData.Position = inputs[trackedID].Position;
                 updateData.DownPosition = inputs[trackedID].DownPosition;
+                updateData.DurationDown = inputs[trackedID].DurationDown;
                 updateData.Translation = Vector2.zero;
                 updateData.DeltaTranslation = Vector2.zero;
                 // The message is sent before the active update runs, so a subscriber that reads
@@ -205,6 +206,7 @@ namespace LanleVan.Framework.InputManagement.InputListeners
                 inputs[trackedID].Consumed = true;
                 updateData.Position = inputs[trackedID].Position;
                 updateData.DownPosition = inputs[trackedID].DownPosition;
+                updateData.DurationDown = inputs[trackedID].DurationDown;
                 Vector2 prevTranslation = updateData.Translation;
                 updateData.Translation = updateData.Position - updateData.DownPosition;
                 updateData.DeltaTranslation = updateData.Translation - prevTranslation;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Messenger = LanleVan.Framework.Messenger.Messenger;
 using OnGUIUtils = LanleVan.Framework.OnGUI.OnGUIUtils;
 using GUI = UnityEngine.GUI;
 
@@ -48,12 +47,12 @@ namespace LanleVan.Framework.InputManagement.InputListeners
         private float doubleTapDelay;
 
         //used internally for drawing recent taps in the debug GUI
-        private float[] tapTimes = new float[InputHandler.MAX_SIMULTANEOUS_INPUTS];
+        private float[] tapTimes = new float[InputManager.MAX_INPUTS];
         /// <summary>
         /// Indexed by position in the inputs array; DrawDebugGUI reads the entries back by InputID
         /// to fade out recent tap markers.
         /// </summary>
-        private TrackedInput[] tapInputs = new TrackedInput[InputHandler.MAX_SIMULTANEOUS_INPUTS];
+        private TrackedInput[] tapInputs = new TrackedInput[InputManager.MAX_INPUTS];
 
         //used internally for remembering when the last tap message was sent
         private float lastTapTime ;
@@ -234,7 +233,7 @@ namespace LanleVan.Framework.InputManagement.InputListeners
                     RaycastHit hit = new RaycastHit();
                     // Raycasts with unlimited length, against layerMask only. In ObjectOnly mode a
                     // miss sends nothing, but the tap time is still recorded below.
-                    if(Physics.Raycast(ray, out hit, float.MaxValue, layerMask))
+                    if(UnityEngine.Physics.Raycast(ray, out hit, float.MaxValue, layerMask))
                     {	
                         SendObjectMessage(hit.collider.gameObject, hit);
                         if(tapMode == TapMode.ScreenAndObject)
@@ -268,9 +267,9 @@ namespace LanleVan.Framework.InputManagement.InputListeners
             // When doubleTap is enabled, the single-tap message is held back for any tap within
             // doubleTapDelay of the last one. A null or empty message name sends nothing.
             if(singleTap && (!doubleTap || timeDiff > doubleTapDelay) && !string.IsNullOrEmpty(screenTapMessage))
-                Messenger.Send(screenTapMessage, screenPosition);
+                Messenger.Messenger.Send(screenTapMessage, screenPosition);
             if(doubleTap && timeDiff < doubleTapDelay && !string.IsNullOrEmpty(screenDoubleTapMessage))
-                Messenger.Send(screenDoubleTapMessage, screenPosition);
+                Messenger.Messenger.Send(screenDoubleTapMessage, screenPosition);
         }
 
         private void SendObjectMessage(GameObject go, RaycastHit hit)
@@ -280,9 +279,9 @@ namespace LanleVan.Framework.InputManagement.InputListeners
             float timeDiff = Time.realtimeSinceStartup - lastTapTime;
 
             if(singleTap && (!doubleTap || timeDiff > doubleTapDelay) && !string.IsNullOrEmpty(objectTapMessage))
-                Messenger.Send(objectTapMessage, go, hit);
+                Messenger.Messenger.Send(objectTapMessage, go, hit);
             if(doubleTap && timeDiff < doubleTapDelay && !string.IsNullOrEmpty(objectDoubleTapMessage))
-                Messenger.Send(objectDoubleTapMessage, go, hit);
+                Messenger.Messenger.Send(objectDoubleTapMessage, go, hit);
         }
 
         public override void DrawDebugGUI(TrackedInput[] inputs, bool details)
