@@ -57,7 +57,11 @@ namespace UnityEngine
                     if (_held.Add(change.Key)) _down.Add(change.Key);
                     if (change.Key < KeyCode.Mouse0) GUI.QueueEvent(Event.KeyboardEvent(change.Key));
                 }
-                else if (_held.Remove(change.Key)) _up.Add(change.Key);
+                else if (_held.Remove(change.Key))
+                {
+                    _up.Add(change.Key);
+                    if (change.Key < KeyCode.Mouse0) GUI.QueueEvent(new Event { type = EventType.KeyUp, keyCode = change.Key });
+                }
             }
             _pending.Clear();
             inputString = _pendingText;

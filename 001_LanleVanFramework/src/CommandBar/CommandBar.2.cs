@@ -1,6 +1,4 @@
 using UnityEngine;
-using LanleVan.Framework.InputManagement;
-using LanleVan.Framework.InputManagement.InputListeners;
 
 
 namespace LanleVan.Framework.CommandBar

@@ -140,6 +140,7 @@ namespace LanleVan.Framework.Concurrency
 		{
 			this.caller = caller;
 			this.functionName = name;
+			this.callerName = caller.name;
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using LanleVan.Framework.InputManagement;
 using LanleVan.Framework.Log;
 using UnityEngine;
 

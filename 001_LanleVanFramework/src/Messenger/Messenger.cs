@@ -319,10 +319,8 @@ namespace LanleVan.Framework.Messenger
 								}
 								else
 								{
-									// A static method has a null Target, which makes this line
-									// throw NullReferenceException; that exception is not caught
-									// here.
-									userCalls += string.Format("\n   - {0}.{1}()", d.Target.GetType().Name, d.Method.Name);
+									// A static method has a null Target, so its declaring type is named.
+									userCalls += string.Format("\n   - {0}.{1}()", (d.Target != null ? d.Target.GetType() : d.Method.DeclaringType).Name, d.Method.Name);
 								}
 							}
 							catch(UnityEngine.MissingReferenceException)

@@ -16,8 +16,8 @@ namespace LanleVan.Framework.Utility {
     public class ScreenFader : MonoBehaviour {
 
         /// <summary>
-        /// Starts black and fully transparent. Its alpha is always overwritten with the current
-        /// opacity during a fade, so only the RGB channels matter here.
+        /// Starts black and fully transparent. Its alpha is overwritten with the current opacity
+        /// each time it is drawn, so only the RGB channels matter here.
         /// </summary>
         private Color drawColor = Color.black;
         public float opacity = 0;
@@ -129,7 +129,7 @@ namespace LanleVan.Framework.Utility {
             // 0.8 and 0.2 s elapsed, r = 0.25 and a fade from 0 to 1 gives opacity 0.25.
             float startTime = Time.realtimeSinceStartup;
             // With a zero or negative duration the loop never runs and the opacity snaps straight
-            // to the target. drawColor is not updated in that case.
+            // to the target.
             while (Time.realtimeSinceStartup - startTime < duration) {
                 float r = (Time.realtimeSinceStartup - startTime) / duration;
                 this.opacity = Mathf.Lerp(startOpacity, targetOpacity, r);
@@ -172,6 +172,7 @@ namespace LanleVan.Framework.Utility {
             if (opacity > 0f) {
                 // Draw rectangle and fill
                 Rect screenRect = new Rect(0.0f, 0.0f, Screen.width, Screen.height);
+                drawColor.a = opacity;
                 GUI.color = drawColor;
                 // A lower depth draws on top, which places the overlay above other OnGUI content.
                 GUI.depth = -1000;
