@@ -65,8 +65,7 @@ namespace LanleVan.Framework.Web {
       }
 
       /// <summary>
-      /// Explicit headers take priority. Otherwise the form's own headers are reported. Execute,
-      /// however, sends only _requestHeaders, which may be null.
+      /// Explicit headers take priority. Otherwise the form's own headers are reported and sent.
       /// </summary>
       public Hashtable RequestHeaders {
         get {
@@ -134,7 +133,7 @@ namespace LanleVan.Framework.Web {
               Log.Warning("Request to url " + _url + " was unsuccesful. Retrying...\n" + _www.error);
           // The body and headers are sent only when post data exists. Headers given without a form
           // are ignored.
-          this._www = this._postData != null ? new WWW(this._url, this._postData.data, this._requestHeaders) : new WWW(this._url);
+          this._www = this._postData != null ? new WWW(this._url, this._postData.data, this.RequestHeaders) : new WWW(this._url);
           while (!_aborted && !this._www.isDone)
 
             yield return 0;

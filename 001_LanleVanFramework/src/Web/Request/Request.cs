@@ -96,10 +96,10 @@ namespace LanleVan.Framework.Web.Request {
             } else {
                 strBldr.Append("Request Failed: " + ErrorString + "\n");
             }
-            strBldr.Append("/n");
-            strBldr.Append("*** Raw Data Begin ***/n");
+            strBldr.Append("\n");
+            strBldr.Append("*** Raw Data Begin ***\n");
             strBldr.Append(RawData);
-            strBldr.Append("*** Raw Data End ***/n");
+            strBldr.Append("*** Raw Data End ***\n");
             return strBldr.ToString();
         }
 
