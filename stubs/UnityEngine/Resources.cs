@@ -236,9 +236,13 @@ namespace UnityEngine
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 JsonObjectContract contract = base.CreateObjectContract(objectType);
-                if (!objectType.IsAbstract && !objectType.IsInterface && objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
-                    contract.DefaultCreator = () => FormatterServices.GetUninitializedObject(objectType);
                 contract.DefaultCreatorNonPublic = true;
+                // No constructor runs for a class without a parameterless one (its other constructors are not Unity's to call).
+                if (!objectType.IsAbstract && !objectType.IsInterface && objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+                {
+                    contract.DefaultCreator = () => FormatterServices.GetUninitializedObject(objectType);
+                    contract.DefaultCreatorNonPublic = false;
+                }
                 return contract;
             }
         }
