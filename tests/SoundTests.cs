@@ -171,6 +171,7 @@ namespace LanleVan.Tests
             AudioSource local = hero.AddComponent<AudioSource>();
             hero.AddComponent<SoundEventListener>();
             AnimationClip walk = new AnimationClip();
+            walk.SetCurve("", typeof(Transform), "localScale.z", AnimationCurve.Linear(0f, 1f, 0.5f, 1f));
             walk.AddEvent(new AnimationEvent { time = 0.1f, functionName = "PlaySound", objectReferenceParameter = step });
             walk.AddEvent(new AnimationEvent { time = 0.2f, functionName = "PlaySoundAdvanced", objectReferenceParameter = steps, floatParameter = 0.3f, intParameter = (int)SoundEventPlayStyle.PlayOnSoundManager });
             Animation anim = hero.AddComponent<Animation>();
