@@ -132,6 +132,7 @@ namespace UnityEngine
         {
             path = (path ?? string.Empty).Replace('\\', '/').Trim('/');
             HashSet<string> seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            if (!all) foreach (Object held in FindInMemory(path, type)) yield return held;
             foreach (string root in Roots())
             {
                 foreach (string file in Directory.GetFiles(root, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))

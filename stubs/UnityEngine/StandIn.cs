@@ -9,7 +9,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public static class StandIn
+    public static partial class StandIn
     {
         /// <summary>Unscaled seconds each frame advances.</summary>
         public static float FrameTime = 1f / 30f;

@@ -1,8 +1,6 @@
 using UnityEngine;   
 using LanleVan.Framework.Managers;
 
-using Messenger = LanleVan.Framework.Messenger.Messenger;
-
 namespace LanleVan.Framework.Effects
 {
 	/// <summary>
@@ -130,7 +128,7 @@ namespace LanleVan.Framework.Effects
 		{
 			if(!string.IsNullOrEmpty(forceCleanupOnEvent))
 			{
-				Messenger.Ignore(forceCleanupOnEvent, OnObjectLifetimeOver);
+				Messenger.Messenger.Ignore(forceCleanupOnEvent, OnObjectLifetimeOver);
 			}
 		}
 		
@@ -142,7 +140,7 @@ namespace LanleVan.Framework.Effects
 			{
 				if(!string.IsNullOrEmpty(forceCleanupOnEvent))
 				{
-					Messenger.Ignore(forceCleanupOnEvent, OnObjectLifetimeOver);
+					Messenger.Messenger.Ignore(forceCleanupOnEvent, OnObjectLifetimeOver);
 				}
 				
 				if(onFinishedCB != null)
@@ -223,7 +221,7 @@ namespace LanleVan.Framework.Effects
 			{
 				// Paired with the Ignore calls in OnObjectLifetimeOver and OnDestroy, so each use
 				// subscribes once.
-				Messenger.Accept(forceCleanupOnEvent, OnObjectLifetimeOver);
+				Messenger.Messenger.Accept(forceCleanupOnEvent, OnObjectLifetimeOver);
 			}
 		
 			// Reset

@@ -254,9 +254,10 @@ namespace LanleVan.Framework.Managers
                 }
             }
 
-            //Enumerate list of pools destroyed to remove them from the pool dictionary.
+            //Destroy each listed pool with its pooled instances and remove it from the pool dictionary.
             for (int i = 0; i < removalKeys.Count; ++i)
             {
+                effectPool[removalKeys[i]].DestroyAll();
                 effectPool.Remove(removalKeys[i]);
             }
         }
