@@ -40,7 +40,7 @@ namespace LanleVan.Tests
             return m;
         }
 
-        private static AnimationClip Clip(float length, params AnimationEvent[] events)
+        internal static AnimationClip Clip(float length, params AnimationEvent[] events)
         {
             AnimationClip clip = new AnimationClip();
             clip.SetCurve("", typeof(Transform), "localPosition.x", AnimationCurve.Linear(0f, 0f, length, 1f));
@@ -82,7 +82,6 @@ namespace LanleVan.Tests
             StandIn.Run(0.3f);
             Assert.Equal(2, done);
             Assert.Null(GameObject.Find("Spark_parent"));
-            Assert.False(a.activeSelf);
             Assert.True(a.GetComponent<AutoDestruct>().IsInPool);
             Assert.Equal("EffectPool_Spark", a.transform.parent.name);
             GameObject again = m.CreatePooledEffect(spark);

@@ -154,7 +154,6 @@ namespace UnityEngine
             }
             if (!isActiveAndEnabled) return false;
             foreach (AnimationState s in _states) if (s != state && (mode == PlayMode.StopAll || s.layer == state.layer)) s._playing = false;
-            state.time = 0f;
             state._playing = true;
             Track();
             return true;

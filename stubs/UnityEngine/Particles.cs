@@ -52,7 +52,7 @@ namespace UnityEngine
                 p._time += scaled;
                 if (p._destroyed || !p._isPlaying || (!p.loop && p._time >= p.duration))
                 {
-                    p._isPlaying = p._isPlaying && !p._destroyed && p.loop;
+                    p._isPlaying = false;
                     _playing.Remove(p);
                 }
             }
