@@ -100,6 +100,8 @@ namespace UnityEngine
         public static Color color { get; set; } = UnityEngine.Color.white;
         public static void DrawCube(Vector3 center, Vector3 size) { StandIn.Drawn.Add(new Drawing { Kind = "Gizmos.Cube", Points = new[] { center, size }, Color = color }); }
         public static void DrawIcon(Vector3 center, string name) { StandIn.Drawn.Add(new Drawing { Kind = "Gizmos.Icon", Points = new[] { center }, Color = color, Text = name }); }
+        public static void DrawIcon(Vector3 center, string name, bool allowScaling) { DrawIcon(center, name); }
+        public static void DrawSphere(Vector3 center, float radius) { StandIn.Drawn.Add(new Drawing { Kind = "Gizmos.Sphere", Points = new[] { center, new Vector3(radius, radius, radius) }, Color = color }); }
     }
 
     public partial struct Resolution

@@ -128,7 +128,7 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromBasis(value.normalized, Vector3.Cross(Vector3.forward, value).normalized == Vector3.zero ? Vector3.up : up, Vector3.Cross(value.normalized, up)); } }
+        public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 
