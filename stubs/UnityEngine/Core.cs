@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public static partial class Time
     {
-        internal static double _time, _unscaledTime, _realtime, _fixedTime;
+        internal static double _time, _realtime, _fixedTime;
         internal static bool _inFixed;
         private static float _timeScale = 1f;
         private static float _deltaTime, _unscaledDeltaTime;
@@ -18,13 +18,12 @@ namespace UnityEngine
             _deltaTime = scaled;
             _unscaledDeltaTime = unscaled;
             _time += scaled;
-            _unscaledTime += unscaled;
             _realtime += unscaled;
         }
 
         public static float time { get { return _inFixed ? (float)_fixedTime : (float)_time; } }
         public static float timeSinceLevelLoad { get { return (float)_time; } }
-        public static float unscaledTime { get { return (float)_unscaledTime; } }
+        public static float unscaledTime { get { return (float)_realtime; } }
         public static float realtimeSinceStartup { get { return (float)_realtime; } }
         public static float deltaTime { get { return _inFixed ? fixedDeltaTime : _deltaTime; } }
         public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
