@@ -240,6 +240,7 @@ namespace LanleVan.Tests
             EncounterResultUI result = UIManager.Instance.EncounterResult;
             Assert.Equal(new[] { roll.ToString(), bonus.ToString(), (roll + bonus).ToString() }, new[] { result.StatRoll.text, result.Bonus.text, result.Total.text });
             Assert.Contains(outcome.Description, screen);
+            Assert.Equal(new[] { stat.Type.ToString().ToUpper() }, new[] { "ATTACK", "DEFENSE", "SCIENCE", "DIPLOMACY", "LUCK" }.Where(screen.Contains));
             Assert.Contains(outcome.ResultDescription, Act("click OK"));
             Assert.Equal(roll + bonus >= 13 ? new[] { fuel + 30, hull } : new[] { fuel, hull - 1 }, new[] { Player.Resources.Fuel, Player.CurrentShip.Hull });
             Act("click OK");
@@ -318,21 +319,26 @@ namespace LanleVan.Tests
         }
 
         [Fact]
-        public void Music_ChangesClipOverTheEncountersAgainAfterAWonMission()
+        public void Music_ChangesClipOverTheEncountersAgainAfterALostMission()
         {
             StartGame();
             Assert.Equal("Opening", Music);
-            ToVoyage("Long Hauler");
+            ToVoyage("Rust Bucket");
             Assert.Equal("MissionIntro", Music);
+            PlayToMissionEnd();
+            Assert.Equal("Failure", Music);
+            Act("click OK");
+            Assert.Equal("TheirContinuingMission", Music);
 
-            // A win while the first encounter waits for the intro to end must not stop the next
-            // mission's clip changes.
-            OrionTrailMusic music = GameManager.Instance.GameMusic;
-            Messenger.Send("Win");
-            Assert.Equal("Success", Music);
-            music.MissionSelected(null);
-            music.MissionStarts();
-            music.EncounterStarted();
+            // A clip change left waiting by the lost mission must not stop the next mission's.
+            Act("click PlayAgain");
+            Act("click Mission1");
+            Act("click Captain1");
+            Act("click Ship1");
+            Act("click Officer1");
+            Act("click Officer1");
+            Act("click Officer1");
+            Assert.Equal("MissionIntro", Music);
             StandIn.Run(25f);
             Assert.StartsWith("Voyage", Music);
         }

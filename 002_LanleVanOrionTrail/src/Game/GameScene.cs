@@ -223,6 +223,9 @@ namespace LanleVan.OrionTrail.Game
             result.Science = Icon(result.StatsObj, "Science", "SCIENCE");
             result.Diplomacy = Icon(result.StatsObj, "Diplomacy", "DIPLOMACY");
             result.Luck = Icon(result.StatsObj, "Luck", "LUCK");
+            // Hidden as in the scene: the result shows only the rolled stat's icon.
+            foreach (GameObject icon in new[] { result.Attack, result.Defense, result.Science, result.Diplomacy, result.Luck })
+                icon.SetActive(false);
             result.StatRoll = Label(result.StatsObj, "StatRoll", "");
             result.Plus = Label(result.StatsObj, "Plus", "+");
             result.Bonus = Label(result.StatsObj, "Bonus", "");

@@ -83,8 +83,11 @@ namespace LanleVan.OrionTrail.Sound
                 _currentMissionSoundCollection = missionSoundCollection;
             }
 
-            // Step counters reset per mission; MissionStarts later computes the step size from the
-            // rolled encounter count.
+            // Step counters reset per mission, and any clip change still waiting from the last
+            // mission ends; MissionStarts later computes the step size from the rolled encounter
+            // count.
+            StopAllCoroutines();
+            _isWaitingForClip = false;
             _totalEncounters = 0;
             _changeOfClipStep = 0;
             _currentStep = 0;
