@@ -389,6 +389,15 @@ namespace LanleVan.Tests
                 Assert.Equal(20, two.Score);
                 Assert.Equal(40, four.Score);
                 Assert.Null(together.ErrorString);
+
+                // An aborted request ends done, unverified, and raises neither event.
+                ScoreRequest gone = new ScoreRequest(server.Url("score/5"));
+                gone.AddFailedHandler((s, e) => events.Add("gone ended"));
+                gone.AddSucceededHandler((s, e) => events.Add("gone ended"));
+                Await(host => { Coroutine routine = gone.Execute(host); gone.Abort(); return routine; });
+                Assert.True(gone.IsDone);
+                Assert.Equal(0, gone.Score);
+                Assert.DoesNotContain("gone ended", events);
             }
         }
 
@@ -456,6 +465,16 @@ namespace LanleVan.Tests
             Assert.IsType<AssetBundleLevelLoader>(loader);
             Assert.Same(listing.GetLevel("Cave1"), loader.Level);
             Assert.Throws<ArgumentException>(() => LevelLoader.GetLevelLoader(listing.Levels[3]));
+
+            // A local level loads by its id; a bundle's scene loads once its bundle is downloaded.
+            LevelLoader.GetLevelLoader(listing.GetLevel("Forest1")).BeginLoad();
+            Assert.Equal("Forest1", SceneManager.GetActiveScene().name);
+            AssetURL.SetBasePath(dir);
+            Write(dir, "Levels/Cave/Cave1.unity", "{\"assets\": {}}");
+            GlobalManager.Register<GlobalDownloadManager>();
+            loader.Synchronization = LevelLoader.LoadSynchronization.Asynchronous;
+            loader.BeginLoad();
+            Until(() => SceneManager.GetActiveScene().name == "Cave1");
         }
 
         [Fact]

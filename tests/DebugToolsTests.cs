@@ -153,6 +153,8 @@ namespace LanleVan.Tests
 
             Assert.NotNull(DebugAccessUI.Instance);
             Assert.Contains("[]", Do("wait 0.1"));
+            Assert.Contains("field:", Do("click "));
+            Assert.True(ConsoleVisual.IsVisible);
         }
 
         [Fact]
@@ -317,17 +319,19 @@ namespace LanleVan.Tests
         public void ScreenFaderDrawsItsOpacity()
         {
             ScreenFader fader = ScreenFader.Instance;
+            fader.SetTargetColor(Color.red);
             fader.StartCoroutine(fader.FadeOut(1f));
             StandIn.Run(0.5f);
             Assert.InRange(fader.opacity, 0.45f, 0.55f);
             Assert.Equal(fader.opacity, GUI.color.a, 3);
             StandIn.Run(1f);
             Assert.False(fader.IsCoroutineActive);
-            Assert.Equal(1f, GUI.color.a, 3);
+            Assert.Equal(Color.red, GUI.color);
 
+            fader.SetCurrentColor(Color.blue);
             fader.SetOpacity(0.25f);
             StandIn.Frame();
-            Assert.Equal(0.25f, GUI.color.a, 3);
+            Assert.Equal(new Color(0f, 0f, 1f, 0.25f), GUI.color);
         }
 
         [Fact]

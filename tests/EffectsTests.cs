@@ -81,6 +81,8 @@ namespace LanleVan.Tests
             Assert.Equal(0, done);
             StandIn.Run(0.3f);
             Assert.Equal(2, done);
+            // Past the 21 fresh pooled arguments, the finished one-shots' arguments come back.
+            Assert.All(Enumerable.Range(0, 21).Select(i => m.OneShot("Nope", Vector3.zero)), x => Assert.Null(x));
             Assert.Null(GameObject.Find("Spark_parent"));
             Assert.True(a.GetComponent<AutoDestruct>().IsInPool);
             Assert.Equal("EffectPool_Spark", a.transform.parent.name);
@@ -127,6 +129,8 @@ namespace LanleVan.Tests
             m.SetPoolingEnabled(false);
             GameObject copy = m.CreatePooledEffect(spark);
             Assert.Equal("Spark(Clone)", copy.name);
+            StandIn.Run(0.3f);
+            Assert.True(copy == null);
             m.SetPoolingEnabled(true);
             GameObject pooledKept = m.CreatePooledEffect(kept);
             m.SetPoolingEnabled(false);

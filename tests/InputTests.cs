@@ -235,6 +235,11 @@ namespace LanleVan.Tests
             Press(10, 10);
             Press(12, 10);
             Assert.Equal(new[] { "obj Box 9", "tap 10", "dtap 12" }, sent);
+
+            // The overlay marks only the tapped input, none of the unused slots.
+            Console.ExecuteCommand("debuginput");
+            StandIn.Frame();
+            Assert.Single(StandIn.Screen().Split('\n'), line => line == "0");
         }
 
         [Fact]

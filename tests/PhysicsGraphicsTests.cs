@@ -120,6 +120,11 @@ namespace LanleVan.Tests
             Assert.True(Near(new Vector3(0.5f, 1f, 0f).normalized, combined.normals[4]));
             Assert.Equal(-1f, combined.tangents[7].w);
             Assert.Equal(Vector2.one, combined.uv2[7]);
+            Assert.Equal(4, first.vertexCount);
+
+            // Two copies of one mesh are both copied whole before removeOldMesh empties it.
+            Mesh shared = MeshCombineUtility.Combine(new[] { Instance(first, Vector3.zero), Instance(first, Vector3.one) }, false, true);
+            Assert.Equal(new[] { 0, 2, 1, 2, 3, 1, 4, 6, 5, 6, 7, 5 }, shared.triangles);
             Assert.Equal(0, first.vertexCount);
 
             // Lighting groups: farthest first, nearest neighbours while under 12000 vertices.

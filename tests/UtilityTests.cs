@@ -200,6 +200,8 @@ namespace LanleVan.Tests
                 Assert.Equal("AB", string.Concat(Enumerable.Range(0, lru.Length).Select(lru.Get)));
                 lru.Add("C"); lru.Add("D");
                 Assert.Equal("BCD", string.Concat(Enumerable.Range(0, lru.Length).Select(lru.Get)));
+                lru.Clear();
+                Assert.Equal(0, lru.Length);
 
                 Assert.True(StringUtil.MatchWildcardString("ab*", "abc") && StringUtil.MatchWildcardString("*c", "abc") && StringUtil.MatchWildcardString("*", ""));
                 Assert.False(StringUtil.MatchWildcardString("a*d", "abc"));

@@ -243,9 +243,17 @@ public class MeshCombineUtility
 				}
 
 				offset += mesh.vertexCount;
-				// The source mesh is emptied once copied, so a later call with the same instances
-				// finds no data in it.
-				mesh.Clear();
+			}
+		}
+
+		// With removeOldMesh the source meshes are emptied once every instance is copied, so a
+		// mesh shared by two instances is copied whole for both.
+		if (removeOldMesh)
+		{
+			foreach (var combine in combines)
+			{
+				if (combine.mesh)
+					combine.mesh.Clear();
 			}
 		}
 

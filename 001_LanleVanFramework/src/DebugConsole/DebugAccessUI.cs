@@ -3,7 +3,8 @@ using UnityEngine;
 namespace LanleVan.Framework.DebugConsole
 {
     /// <summary>
-    /// Singleton MonoBehaviour that draws a 20×20 button with an empty style.
+    /// Singleton MonoBehaviour that draws a 20×20 button with an empty style; clicking it toggles
+    /// the console.
     /// </summary>
     public class DebugAccessUI : MonoBehaviour {
 
@@ -27,6 +28,7 @@ namespace LanleVan.Framework.DebugConsole
 
         void OnGUI() {
             if (GUILayout.Button("", buttonStyle, GUILayout.Width(20), GUILayout.Height(20))) {
+                ConsoleVisual.Toggle<ConsoleVisual>();
             }
         }
     }

@@ -1,4 +1,7 @@
 using System;
+using LanleVan.Framework.AssetBundles;
+using LanleVan.Framework.Log;
+using UnityEngine;
 
 namespace LanleVan.Framework.Level
 {
@@ -45,7 +48,7 @@ namespace LanleVan.Framework.Level
         }
 
         /// <summary>
-        /// Does nothing by default. Neither subclass shown overrides it.
+        /// Starts loading the level; each loader overrides it.
         /// </summary>
         public virtual void BeginLoad()
         {
@@ -54,8 +57,31 @@ namespace LanleVan.Framework.Level
 
     public class AssetBundleLevelLoader : LevelLoader
     {
+        private static Notify Log = Notify.GetInstance(typeof(AssetBundleLevelLoader));
+
         public AssetBundleLevelLoader(Level level) : base(level)
         {
+        }
+
+        /// <summary>
+        /// Queues the level's bundle and loads its scene once the download completes.
+        /// </summary>
+        public override void BeginLoad()
+        {
+            GlobalDownloadManager.QueueAssetBundle(OnDownloadCompleted, OnDownloadFailed, Level.Path);
+        }
+
+        private void OnDownloadCompleted(AssetBundleContainer container)
+        {
+            if (Synchronization == LoadSynchronization.Asynchronous)
+                container.LoadSceneAsync();
+            else
+                container.LoadScene();
+        }
+
+        private void OnDownloadFailed(AssetBundleContainer container)
+        {
+            Log.Error("Level {0} failed to download: {1}", Level, container.ErrorMessage);
         }
     }
 
@@ -63,6 +89,14 @@ namespace LanleVan.Framework.Level
     {
         public LocalLevelLoader(Level level) : base(level)
         {
+        }
+
+        public override void BeginLoad()
+        {
+            if (Synchronization == LoadSynchronization.Asynchronous)
+                Application.LoadLevelAsync(Level.LevelID);
+            else
+                Application.LoadLevel(Level.LevelID);
         }
     }
 }

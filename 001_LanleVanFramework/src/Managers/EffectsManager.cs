@@ -220,15 +220,15 @@ namespace LanleVan.Framework.Managers
         {
             System.Diagnostics.Debug.Assert(autoComp != null);
 
-            // Pools are keyed by object name, so an instance whose name differs from its prefab
-            // name is left alone.
+            // Pools are keyed by object name, so an instance whose name has no pool (a copy made
+            // with pooling off, or one whose pool was cleared) is destroyed.
             if (!effectPool.ContainsKey(autoComp.name))
             {
-                //There's nothing to do.
+                GameObject.Destroy(autoComp.gameObject);
                 return;
             }
 
-            // Checked after the key test, so only objects with a pool are destroyed here.
+            // With pooling off, objects that have a pool are destroyed as well.
             if (!bPoolingEnabled)
             {
                 GameObject.Destroy(autoComp.gameObject);
@@ -415,6 +415,7 @@ namespace LanleVan.Framework.Managers
             }
 
             args.prefab = prefab;
+            args.prefabInstance = null;
             args.effectName = effectName;
             args.position = position;
             args.rotation = rotation;

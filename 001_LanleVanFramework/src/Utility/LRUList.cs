@@ -29,6 +29,7 @@ namespace LanleVan.Framework.Utility
             nextIndex = 0;
             start = 0;
             end = 0;
+            Length = 0;
             list = new T[list.Length];
         }
 

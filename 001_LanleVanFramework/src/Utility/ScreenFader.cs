@@ -91,6 +91,7 @@ namespace LanleVan.Framework.Utility {
             // instead of blending from the previous draw colour.
             targetColor = c;
             startColor = targetColor;
+            drawColor = c;
         }
 
         /// <summary>
@@ -140,6 +141,7 @@ namespace LanleVan.Framework.Utility {
                 yield return null;
             }
             this.opacity = targetOpacity;
+            drawColor = targetColor;
             // A zero-duration fade still yields one frame, so callers that yield on it do not
             // continue within the same frame.
             if (duration == 0f) {

@@ -95,6 +95,8 @@ namespace LanleVan.Framework.InputManagement.InputListeners
             this.tapMode = tapMode;
             this.layerMask = layerMask;
             this.tapPercentageTraveledMax = tapPercentageTraveledMax;
+            // Unused slots are marked with InputID -1, so DrawDebugGUI skips them.
+            for (int i = 0; i < tapInputs.Length; i++) tapInputs[i].Reset();
         }
 
         public TapInputListener(string screenTapMessage,

@@ -42,6 +42,7 @@ namespace LanleVan.Framework.Web.Request {
         protected bool _isDone;
         protected bool _error;
         protected string _errorString;
+        bool _aborted;
         TextWebRequest _textWebRequest;
         protected TextWebRequest textWebRequest {
             get { return this._textWebRequest; }
@@ -83,6 +84,7 @@ namespace LanleVan.Framework.Web.Request {
         }
 
         public virtual void Abort() {
+            _aborted = true;
             textWebRequest.Abort();
         }
 
@@ -125,6 +127,9 @@ namespace LanleVan.Framework.Web.Request {
 			// The request is marked done before the success checks, because IsSuccess throws
 			// otherwise.
 			this._isDone = true;
+			// An aborted request ends here, neither verified nor marked as failed.
+			if (_aborted)
+				yield break;
 			// Response verification runs only when there was no transport error. An empty error
 			// string also counts as no error here, even though IsSuccess treats only null as
 			// success.
