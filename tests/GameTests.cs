@@ -7,7 +7,6 @@ using LanleVan.Framework.Sound;
 using LanleVan.Framework.Utility;
 using LanleVan.OrionTrail.Game;
 using LanleVan.OrionTrail.Inventory;
-using LanleVan.OrionTrail.Sound;
 using LanleVan.OrionTrail.UI;
 using UnityEngine;
 using UnityEngine.UI;

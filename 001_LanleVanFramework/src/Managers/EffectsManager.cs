@@ -221,15 +221,9 @@ namespace LanleVan.Framework.Managers
             System.Diagnostics.Debug.Assert(autoComp != null);
 
             // Pools are keyed by object name, so an instance whose name has no pool (a copy made
-            // with pooling off, or one whose pool was cleared) is destroyed.
-            if (!effectPool.ContainsKey(autoComp.name))
-            {
-                GameObject.Destroy(autoComp.gameObject);
-                return;
-            }
-
-            // With pooling off, objects that have a pool are destroyed as well.
-            if (!bPoolingEnabled)
+            // with pooling off, or one whose pool was cleared) is destroyed, as is every instance
+            // while pooling is off.
+            if (!effectPool.ContainsKey(autoComp.name) || !bPoolingEnabled)
             {
                 GameObject.Destroy(autoComp.gameObject);
                 return;
