@@ -361,7 +361,8 @@ namespace LanleVan.Tests
         [Fact]
         public void Requests_verify_their_response_and_run_in_sequence_or_together()
         {
-            using (LocalServer server = new LocalServer((path, n) => R(path == "/score/bad" ? "oops" : path.Substring(7) + "0")))
+            using (LocalServer server = new LocalServer((path, n) => path == "/score/slow" ? new LocalServer.Reply { Body = "9", Delay = 1000 } :
+                R(path == "/score/bad" ? "oops" : path.Substring(7) + "0")))
             {
                 List<string> events = new List<string>();
                 ScoreRequest one = new ScoreRequest(server.Url("score/1")), bad = new ScoreRequest(server.Url("score/bad")), three = new ScoreRequest(server.Url("score/3"));
@@ -398,6 +399,18 @@ namespace LanleVan.Tests
                 Assert.True(gone.IsDone);
                 Assert.Equal(0, gone.Score);
                 Assert.DoesNotContain("gone ended", events);
+
+                // A group aborted while its requests are on the wire raises no Failed; a sequence sends no more.
+                SequentialRequest halted = new SequentialRequest(new ScoreRequest(server.Url("score/slow")), new ScoreRequest(server.Url("score/6")));
+                SimultaneousRequests dropped = new SimultaneousRequests(new ScoreRequest(server.Url("score/slow")), new ScoreRequest(server.Url("score/slow")));
+                foreach (IRequest group in new IRequest[] { halted, dropped })
+                {
+                    group.AddFailedHandler((s, e) => events.Add("group failed"));
+                    int wanted = server.Count("/score/slow") + (group == halted ? 1 : 2);
+                    Await(host => { Coroutine routine = group.Execute(host); Until(() => server.Count("/score/slow") == wanted); group.Abort(); return routine; });
+                }
+                Assert.DoesNotContain("group failed", events);
+                Assert.Equal(0, server.Count("/score/6"));
             }
         }
 

@@ -9,6 +9,7 @@ namespace LanleVan.Framework.Web.Request {
         bool _isDone;
         bool _isSuccess;
         string _errorString;
+        bool _aborted;
 
         private EventHandler Started;
         public void AddStartedHandler(EventHandler handler) {
@@ -66,6 +67,7 @@ namespace LanleVan.Framework.Web.Request {
         }
 
         public void Abort() {
+            _aborted = true;
             foreach (Request request in _requests)
                 request.Abort();
         }
@@ -83,6 +85,9 @@ namespace LanleVan.Framework.Web.Request {
             // All done
             _isDone = true;
             _isSuccess = isSuccess;
+            // An aborted sequence ends here, marked neither succeeded nor failed.
+            if (_aborted)
+                yield break;
             if (IsSuccess) InvokeSucceeded();
             else InvokeFailed();
         }

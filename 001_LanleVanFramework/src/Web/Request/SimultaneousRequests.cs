@@ -10,6 +10,7 @@ namespace LanleVan.Framework.Web.Request {
     public class SimultaneousRequests : IRequest
     {
         private readonly List<Request> _requests;
+        private bool _aborted;
 
         private EventHandler Started;
         public void AddStartedHandler(EventHandler handler) {
@@ -90,6 +91,7 @@ namespace LanleVan.Framework.Web.Request {
         }
 
         public void Abort() {
+            _aborted = true;
             foreach (Request request in _requests)
                 request.Abort();
         }
@@ -104,6 +106,9 @@ namespace LanleVan.Framework.Web.Request {
             foreach (Coroutine coroutine in coroutines)
                 yield return coroutine;
             // All done
+            // An aborted group ends here, marked neither succeeded nor failed.
+            if (_aborted)
+                yield break;
             if (IsSuccess) InvokeSucceeded();
             else InvokeFailed();
         }
