@@ -202,6 +202,15 @@ namespace LanleVan.Tests
                 GlobalDownloadManager.QueueAssetBundle(x => { }, x => failedAgain = x, missing);
                 Assert.Same(failed, failedAgain);
                 Assert.Equal(1, server.Count("/missing.unity3d"));
+
+                // Once both users release the failed container, asking again downloads anew.
+                failed.UnloadBundle();
+                failed.UnloadBundle();
+                AssetBundleContainer retried = null;
+                GlobalDownloadManager.QueueAssetBundle(x => { }, x => retried = x, missing);
+                Until(() => retried != null);
+                Assert.NotSame(failed, retried);
+                Assert.Equal(2, server.Count("/missing.unity3d"));
             }
         }
 
@@ -252,7 +261,17 @@ namespace LanleVan.Tests
             Assert.True(AssetBundleDatabase.UnloadInstance(first));
             Assert.Equal(0, AssetBundleDatabase.GetReferenceCount(url));
             Assert.False(AssetBundleDatabase.UnloadInstance(first));
-            Assert.NotSame(first, AssetBundleDatabase.CreateInstance(url));
+            AssetBundleContainer pending = AssetBundleDatabase.CreateInstance(url);
+            Assert.NotSame(first, pending);
+
+            // A container released before its download ends drops its reference; releasing it
+            // again leaves the next container's count alone.
+            pending.UnloadBundle();
+            Assert.Equal(0, AssetBundleDatabase.GetReferenceCount(url));
+            AssetBundleContainer next = AssetBundleDatabase.CreateInstance(url);
+            Assert.NotSame(pending, next);
+            pending.UnloadBundle();
+            Assert.Equal(1, AssetBundleDatabase.GetReferenceCount(url));
         }
 
         [Fact]
@@ -269,10 +288,15 @@ namespace LanleVan.Tests
             Assert.Contains("== Asset Bundle Preview ==", StandIn.Screen());
             Assert.True(StandIn.Click("refresh"));
             Until(() => StandIn.Screen().Contains("[ ] Ship.prefab"));
+            GameObject prefab = AssetBundleDatabase.GetLoadedBundles().Single(e => e.AssetBundle.ToString() == "Content/whitebox/WhiteboxingAssets.unity3d").AssetBundle.LoadAsset<GameObject>("Ship.prefab");
+            new GameObject("Hull").transform.parent = prefab.transform;
             Assert.True(StandIn.Click("Ship.prefab"));
 
             Assert.Contains("[x] Ship.prefab", StandIn.Screen());
-            Assert.Equal(7, GameObject.Find("_AssetBundlePreview/PreviewRoot").GetComponentInChildren<ShipProbe>().Speed);
+            ShipProbe shown = GameObject.Find("_AssetBundlePreview/PreviewRoot").GetComponentInChildren<ShipProbe>();
+            Assert.Equal(7, shown.Speed);
+            Assert.Equal(new[] { "Ship(Clone)", "Hull" }, shown.GetComponentsInChildren<Transform>(true).Select(t => t.name));
+            Assert.All(shown.GetComponentsInChildren<Transform>(true), t => Assert.Equal(30, t.gameObject.layer));
             Camera cam = GameObject.Find("_AssetBundlePreview/PreviewRoot/previewCam").GetComponent<Camera>();
             Assert.Equal(256, cam.targetTexture.width);
             Assert.Equal(1 << 30, cam.cullingMask);
@@ -421,14 +445,14 @@ namespace LanleVan.Tests
             {
                 ServerRequestHelper.Host = "127.0.0.1";
                 ServerRequestHelper.Port = server.Port;
-                ServerRequestHelper.SendPostTo(new Dictionary<string, string> { { "a", "1" }, { "b", "2" } }, "api", "score");
+                ServerRequestHelper.SendPostTo(new Dictionary<string, string> { { "a", "1" }, { "b", "2" }, { "team", "Red & Blue=1" } }, "api", "score");
                 ServerRequestHelper.SendPostAsJson("{\"x\":1}", "api", "log");
                 Until(() => server.Count("/api/score") + server.Count("/api/log") == 2);
 
                 LocalServer.Hit form = server.Last("/api/score"), json = server.Last("/api/log");
                 Assert.Equal("POST", form.Method);
                 Assert.Equal("application/x-www-form-urlencoded", form.ContentType);
-                Assert.Equal("a=1;b=2", form.Body);
+                Assert.Equal("a=1&b=2&team=Red%20%26%20Blue%3D1", form.Body);
                 Assert.Equal("application/json", json.ContentType);
                 Assert.Equal("{\"x\":1}", json.Body);
             }
@@ -524,6 +548,13 @@ namespace LanleVan.Tests
             Assert.Equal(compact, JSONSerializationHelper.ToJson(JSONSerializationHelper.Deserialize<SaveData>(JSONSerializationHelper.ToJsonPretty(data))));
             Assert.Null(JSONSerializationHelper.Open<SaveData>(Path.Combine(dir, "new/default.json"), true).Name);
             Assert.True(File.Exists(Path.Combine(dir, "new/default.json")));
+
+            // A bare file name saves into the working directory.
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = dir;
+            try { JSONSerializationHelper.Save("bare.json", data); }
+            finally { Environment.CurrentDirectory = cwd; }
+            Assert.Equal("Ann", JSONSerializationHelper.Open<SaveData>(Path.Combine(dir, "bare.json")).Name);
         }
 
         [Fact]

@@ -217,12 +217,9 @@ namespace LanleVan.Framework.AssetBundles
 
 		public void UnloadBundle(bool unloadAllObjects)
 		{
-			if (_bundle == null)
-				return;
-
 			// Only the last user's release unloads the bundle; earlier calls just drop one
-			// reference.
-			if (AssetBundleDatabase.UnloadInstance(this))
+			// reference. A release while downloading or after a failure drops its reference too.
+			if (AssetBundleDatabase.UnloadInstance(this) && _bundle != null)
 			{
 				_bundle.Unload(unloadAllObjects);
 				// Cleared so later loads throw the disposed message instead of using an unloaded

@@ -50,10 +50,10 @@ namespace LanleVan.Framework.AssetBundles
 		public static bool UnloadInstance(AssetBundleContainer container)
 		{
 			string key = container.Location.BaseAddress;
-			if (_entries.ContainsKey(key))
+			if (_entries.ContainsKey(key) && _entries[key].AssetBundle == container)
 			{
-				// A key with no entry is ignored, so releasing an already removed container
-				// returns false.
+				// A key with no entry, or with another container, is ignored, so releasing an
+				// already removed container returns false.
 				_references[key]--;
 				if (_references[key] == 0)
 				{

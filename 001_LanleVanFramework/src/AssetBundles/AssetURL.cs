@@ -69,10 +69,11 @@ namespace LanleVan.Framework.AssetBundles
 		{
 			string buildType = LanleVan.Framework.Editor.AssemblyAttributes.GetBuildTypeName();
 			string target = LanleVan.Framework.Editor.EditorHelpers.GetCurrentBuildTargetName();
-			// Relative to the working directory; a set base path is then combined under it.
+			// Relative to the working directory; a relative base path is then combined under it
+			// (an absolute one, such as the default data path, would replace it).
 			string basePath = string.Format(@"..\..\build\{0}\{1}\", target, buildType);
 
-			if (!string.IsNullOrEmpty(_basePath))
+			if (!string.IsNullOrEmpty(_basePath) && !Path.IsPathRooted(_basePath))
 				basePath = Path.Combine(basePath, _basePath);
 
 			var info = new DirectoryInfo(basePath);

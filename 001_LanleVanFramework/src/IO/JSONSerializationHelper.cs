@@ -12,7 +12,7 @@ namespace LanleVan.Framework.IO
 		public static void Save<T>(string filename, T instance)
 		{
 			string directoryName = Path.GetDirectoryName(filename);
-			if (!Directory.Exists(directoryName))
+			if (!string.IsNullOrEmpty(directoryName) && !Directory.Exists(directoryName))
 				Directory.CreateDirectory(directoryName);
 		
 			StringWriter writer = new StringWriter();

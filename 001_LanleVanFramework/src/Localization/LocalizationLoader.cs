@@ -88,10 +88,11 @@ namespace LanleVan.Framework.Localization
 			{
 				var textAsset = jsonFile as TextAsset;
 				var jsonText = textAsset.text;
+				string jsonString = null;
 
 				try
 				{
-					var jsonString = StripOutComments(jsonText);
+					jsonString = StripOutComments(jsonText);
 
 					var reader = new JsonReader(jsonString);
 
@@ -124,9 +125,9 @@ namespace LanleVan.Framework.Localization
 				catch (JsonDeserializationException ex)
 				{
 					int line, column;
-					// Line and column come from the unstripped text, so they match the file as
-					// written.
-					ex.GetLineAndColumn(jsonText, out line, out column);
+					// Line and column come from the stripped text the reader saw, where the index
+					// was taken; removed comments make the column approximate.
+					ex.GetLineAndColumn(jsonString, out line, out column);
 					Log.Warning("Error with Json deserialization (line {0}, column ~{1}) of file {2}", line, column, textAsset.name);
 					Log.Warning(ex.Message);
 					Log.Warning(ex.StackTrace);

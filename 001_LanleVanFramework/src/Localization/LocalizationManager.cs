@@ -227,8 +227,8 @@ namespace LanleVan.Framework.Localization
 
 			string path = PathUtil.CombineAssetPaths(new string[] { _PathToLocalizationFolder, _currentLanguage, "JSONTextData", fileName });
 
-            // The cache holds only the most recently read file, keyed by file name alone.
-            if (lastEditorFileName == fileName)
+            // The cache holds only the most recently read file, keyed by its path (language included).
+            if (lastEditorFileName == path)
             {
                 if (lastEditorFileData.ContainsKey(desiredKey)) return lastEditorFileData[desiredKey];
                 else
@@ -250,8 +250,8 @@ namespace LanleVan.Framework.Localization
                 fileText = Utility.Utility.StripOutComments(fileText);
                 var reader = new JsonReader(fileText);
 
-                lastEditorFileName = fileName;
                 lastEditorFileData = reader.Deserialize<Dictionary<string, string>>();
+                lastEditorFileName = path;
 
                 if (lastEditorFileData.ContainsKey(desiredKey)) return lastEditorFileData[desiredKey];
                 else
@@ -299,6 +299,7 @@ namespace LanleVan.Framework.Localization
                 watch.Stop();
                 UnityEngine.Debug.Log("Loading of LocalizedText database took " + StringUtil.PrettyPrint(watch.Elapsed));
             }
+            else _keysToDisplayText = null;
 
             IsReady = true;
         }
@@ -329,10 +330,11 @@ namespace LanleVan.Framework.Localization
             {
                 var textAsset = asset as TextAsset;
                 var fileContents = textAsset.text;
+                string fileText = null;
 
                 try
                 {
-                    var fileText = Utility.Utility.StripOutComments(fileContents);
+                    fileText = Utility.Utility.StripOutComments(fileContents);
                     var reader = new JsonReader(fileText);
 
                     var fileData = reader.Deserialize<Dictionary<string, string>>();
@@ -357,11 +359,11 @@ namespace LanleVan.Framework.Localization
                 }
                 catch (JsonDeserializationException e)
                 {
-                    // The position is measured against the text before comments were stripped, so
-                    // the column is marked approximate.
+                    // The position is measured in the text the reader saw, with comments stripped,
+                    // so the column is marked approximate.
                     int line;
                     int column;
-                    e.GetLineAndColumn(fileContents, out line, out column);
+                    e.GetLineAndColumn(fileText, out line, out column);
 
                     Log.Error("Error with Json deserialization (line {0}, column ~{1}) of file {2}", line,  column, textAsset.name);
                     // Rethrowing aborts the whole load; files not yet read are skipped.

@@ -173,7 +173,8 @@ public class AssetBundlePreview : MonoBehaviour
             preview.transform.parent = previewRoot.transform;
             // Placed well below the scene origin, away from the main scene geometry.
             preview.transform.position = new Vector3(0, -100, 0);
-            preview.layer = 30;
+            foreach (var child in preview.GetComponentsInChildren<Transform>(true))
+                child.gameObject.layer = 30;
 
             // create default camera
             previewCam = new GameObject("previewCam");
@@ -240,12 +241,15 @@ public class AssetBundlePreview : MonoBehaviour
     }
 
     /// <summary>
-    /// Destroying the root also removes the instance, camera and light beneath it.
+    /// Destroying the root also removes the instance, camera and light beneath it; the render
+    /// texture is destroyed on its own.
     /// </summary>
     void DestroyPreview()
     {
         if (previewRoot != null)
             GameObject.Destroy(previewRoot);
+        if (renderTex != null)
+            Destroy(renderTex);
     }
 
     public void DrawPreview()

@@ -46,12 +46,12 @@ namespace LanleVan.Framework.Tests
             List<string> keyValues = new List<string>();
             foreach (var kvp in pairs)
             {
-				// Pairs are written as key=value and joined by ";", so {a:1, b:2} gives "a=1;b=2".
+				// Pairs are escaped, written as key=value and joined by "&", so {a:1, b:2} gives "a=1&b=2".
 				// Order follows dictionary enumeration.
-				keyValues.Add(string.Format("{0}={1}", kvp.Key.ToString(), kvp.Value.ToString()));
+				keyValues.Add(string.Format("{0}={1}", System.Uri.EscapeDataString(kvp.Key.ToString()), System.Uri.EscapeDataString(kvp.Value.ToString())));
             }
 
-            return string.Join(";", keyValues.ToArray());
+            return string.Join("&", keyValues.ToArray());
         }
 
         public static string MakeURI(params string[] pathExt )

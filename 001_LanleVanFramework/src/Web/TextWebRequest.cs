@@ -94,7 +94,7 @@ namespace LanleVan.Framework.Web {
         /// Fetches a cookie from the HTTP response.
         /// </summary>
         public string GetCookie(string name) {
-            if (this._www.responseHeaders != null) {
+            if (this._www != null && this._www.responseHeaders != null) {
                 // Only these two exact key spellings are looked for. Any other capitalisation is
                 // missed.
                 string header = _www.responseHeaders.ContainsKey("Set-Cookie") ? "Set-Cookie" :
@@ -129,8 +129,10 @@ namespace LanleVan.Framework.Web {
 
       private System.Collections.IEnumerator DoRequest() {
         for (int i = 0; i <= AUTO_RETRIES; i++) {
-          if (i > 0)
+          if (i > 0) {
               Log.Warning("Request to url " + _url + " was unsuccesful. Retrying...\n" + _www.error);
+              this._www.Dispose();
+          }
           // The body and headers are sent only when post data exists. Headers given without a form
           // are ignored.
           this._www = this._postData != null ? new WWW(this._url, this._postData.data, this.RequestHeaders) : new WWW(this._url);

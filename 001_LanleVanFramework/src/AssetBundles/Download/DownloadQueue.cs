@@ -177,6 +177,8 @@ namespace LanleVan.Framework.AssetBundles.Download
 			_container = container;
 			_container.RaiseDownloadStartedEvent();
 
+			if (_www != null)
+				_www.Dispose();
 			_www = new WWW(_container.Location.ResolvedAddress);
 			_request = null;
 
