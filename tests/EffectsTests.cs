@@ -245,6 +245,11 @@ namespace LanleVan.Tests
             List<Vector2> seen = new List<Vector2>();
             for (int i = 0; i < 30; i++) { StandIn.Frame(); Vector2 o = mat.GetTextureOffset("_MainTex"); if (!seen.Contains(o)) seen.Add(o); }
             Assert.Equal(new[] { Vector2.zero, new Vector2(0.5f, 0f), new Vector2(0f, 0.5f), new Vector2(0.5f, 0.5f) }, seen);
+            // Fewer tiles while on a later frame: the sheet goes on from a frame that still exists.
+            ats.XTile = 1; ats.YTile = 1;
+            StandIn.Run(0.2f);
+            Assert.Empty(StandIn.Errors);
+            Assert.Equal(Vector2.zero, mat.GetTextureOffset("_MainTex"));
 
             Material a = new Material(mat), b = new Material(mat);
             a.SetColor("_Color", new Color(1f, 0f, 0f, 1f));
@@ -253,11 +258,22 @@ namespace LanleVan.Tests
             System.Collections.IEnumerator fade = new EffectCouroutines().Fade(new[] { a, b }, 1f, 0.25f, 1f, 0f, "_Color");
             while (fade.MoveNext()) alphas.Add(a.GetColor("_Color").a);
             Assert.Equal(new[] { 1f, 0.75f, 0.5f, 0.25f }, alphas);
-            Assert.Equal(new Color(0f, 0f, 1f, 0.25f), b.GetColor("_Color"));
+            Assert.Equal(new Color(1f, 0f, 0f, 0f), a.GetColor("_Color"));
+            Assert.Equal(new Color(0f, 0f, 1f, 0f), b.GetColor("_Color"));
             sheet.AddComponent<Flag>().StartCoroutine(new EffectCouroutines().Fade(a, 1f, 0.5f, 0f, 1f, "_Color"));
             Assert.Equal(0f, a.GetColor("_Color").a);
             StandIn.Run(0.6f);
             Assert.Equal(new Color(1f, 0f, 0f, 0.5f), a.GetColor("_Color"));
+            StandIn.Run(0.6f);
+            Assert.Equal(new Color(1f, 0f, 0f, 1f), a.GetColor("_Color"));
+            // Without a property name both fades move the main colour to the destination alpha.
+            Material c = new Material(mat);
+            c.SetColor("_Color", Color.green);
+            sheet.GetComponent<Flag>().StartCoroutine(new EffectCouroutines().Fade(b, 1f, 0.25f, 0f, 1f));
+            sheet.GetComponent<Flag>().StartCoroutine(new EffectCouroutines().Fade(new[] { c }, 1f, 0.25f, 1f, 0f));
+            StandIn.Run(1.2f);
+            Assert.Equal(new Color(0f, 0f, 1f, 1f), b.GetColor("_Color"));
+            Assert.Equal(new Color(0f, 1f, 0f, 0f), c.GetColor("_Color"));
 
             GameObject ember = new GameObject("Ember");
             ParticleSystem ps = ember.AddComponent<ParticleSystem>();

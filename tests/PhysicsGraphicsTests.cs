@@ -48,6 +48,11 @@ namespace LanleVan.Tests
             Assert.Equal(0, Squeeze(0.08f, body, Touch(floor, Vector3.up), Touch(press, Vector3.down)));
             Assert.True(Squeeze(0.2f, body, Touch(floor, Vector3.up), Touch(press, Vector3.down)) > 0);
             Assert.Equal(0, Squeeze(0.2f, body));
+            // Frames that run no physics step keep the last step's squeeze.
+            Time.fixedDeltaTime = 0.05f;
+            int squeezedAtLowPhysicsRate = Squeeze(0.3f, body, Touch(floor, Vector3.up), Touch(press, Vector3.down));
+            Time.fixedDeltaTime = 0.02f;
+            Assert.True(squeezedAtLowPhysicsRate > 0);
 
             GameObject cube = new GameObject("Cube");
             cube.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
@@ -111,6 +116,7 @@ namespace LanleVan.Tests
         public void MeshCombine_OffsetsIndicesAndMovesVertexData()
         {
             Mesh first = Quad(Vector3.back), second = Quad(new Vector3(1f, 1f, 0f).normalized);
+            second.tangents = Enumerable.Repeat(new Vector4(1f, 1f, 0f, -1f), 4).ToArray();
             MeshCombineUtility.MeshInstance b = Instance(second, Vector3.zero);
             b.transform = Matrix4x4.TRS(new Vector3(10f, 0f, 0f), Quaternion.identity, new Vector3(2f, 1f, 1f));
             Mesh combined = MeshCombineUtility.Combine(new[] { Instance(first, Vector3.zero), b }, false, false);
@@ -118,6 +124,7 @@ namespace LanleVan.Tests
             Assert.Equal(new Vector3(12f, 0f, 0f), combined.vertices[5]);
             Assert.Equal(new[] { 0, 2, 1, 2, 3, 1, 4, 6, 5, 6, 7, 5 }, combined.triangles);
             Assert.True(Near(new Vector3(0.5f, 1f, 0f).normalized, combined.normals[4]));
+            Assert.True(Near(new Vector3(2f, 1f, 0f).normalized, combined.tangents[4]));
             Assert.Equal(-1f, combined.tangents[7].w);
             Assert.Equal(Vector2.one, combined.uv2[7]);
             Assert.Equal(4, first.vertexCount);
@@ -152,6 +159,8 @@ namespace LanleVan.Tests
             Assert.Equal(new Vector3(100f, 1f, 0f), meshes[0].vertices[7003]);
             Assert.Equal(new[] { new Vector3(-14f, 0f, 0f), new Vector3(-19f, 1f, 0f), new Vector3(-15f, 0f, 0f) }, meshes[1].vertices);
             Assert.Equal(new[] { 0, 1, 2 }, meshes[1].triangles);
+            // Lighting groups turn normals by the inverse transpose as well.
+            Assert.True(Near(new Vector3(0.5f, 1f, 0f).normalized, MeshCombineUtility.CombineWithLighting(new[] { b }, false)[0].normals[0]));
         }
 
         [Fact]

@@ -128,8 +128,8 @@ public class MeshCombineUtility
 			if (c.mesh)
 			{
 				var transformMatrix = c.transform;
-				var worldInverseTranspose = transformMatrix.inverse.transpose;
-				CopyTangents(c.mesh.vertexCount, c.mesh.tangents, tangents, offset, worldInverseTranspose);
+				// Tangents lie along the surface, so they go through the model matrix itself.
+				CopyTangents(c.mesh.vertexCount, c.mesh.tangents, tangents, offset, transformMatrix);
 				offset += c.mesh.vertexCount;
 			}
 		}
@@ -358,9 +358,9 @@ public class MeshCombineUtility
 			}
 			Copy(currentMesh.vertexCount, currentMesh.vertices, vertices, vertexOffset, combine.transform);
 			Copy(currentMesh.vertexCount, currentMesh.uv, uvs, vertexOffset);
-			// Here normals and tangents go through the instance matrix itself and are then
-			// renormalized.
-			CopyNormal(currentMesh.vertexCount, currentMesh.normals, normals, vertexOffset, combine.transform);
+			// As in Combine, normals go through the inverse transpose and tangents through the
+			// instance matrix itself, and both are then renormalized.
+			CopyNormal(currentMesh.vertexCount, currentMesh.normals, normals, vertexOffset, combine.transform.inverse.transpose);
 
 			CopyTangent(currentMesh.vertexCount, currentMesh.tangents, tangents, vertexOffset, combine.transform);
 

@@ -40,8 +40,8 @@ namespace LanleVan.Framework.Editor
             if (attrib != null)
             {
                 string config = attrib.Configuration;
-                // The match is case-sensitive, so "Debug" does not count.
-                return !String.IsNullOrEmpty(config) ? config.Contains("debug") : false;
+                // The match ignores case, so "Debug" counts too.
+                return !String.IsNullOrEmpty(config) ? config.IndexOf("debug", StringComparison.OrdinalIgnoreCase) >= 0 : false;
             }
 
             return false;

@@ -86,9 +86,13 @@ namespace LanleVan.Framework.Effects
 
             material.SetTextureOffset("_MainTex", offsets[currentIndex]);
 
-            // Rebuilds offsets when tile counts change at runtime, such as from the inspector.
+            // Rebuilds offsets when tile counts change at runtime, such as from the inspector, and
+            // keeps the current frame within the new count.
             if(offsets.Length != (XTile * YTile))
+            {
                 CalculateUVs();
+                currentIndex %= offsets.Length;
+            }
         }
 
         private void CalculateUVs()

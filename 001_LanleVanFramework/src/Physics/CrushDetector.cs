@@ -20,6 +20,7 @@ namespace LanleVan.Framework.Physics {
         private bool isBeingSqueezed = false;
         private float squeezeStartTime;
         private bool squeezedThisFrame = false;
+        private bool latchFromLastFrame = false;
 
         private void Start() {
             this.EnableEarlyUpdate(EarlyUpdate);
@@ -27,10 +28,11 @@ namespace LanleVan.Framework.Physics {
         }
 
         /// <summary>
-        /// Clears the latch so a frame only counts as squeezed if a physics step set it again.
+        /// Marks the latch as last frame's, so the next physics step replaces it; a frame that runs
+        /// no physics step keeps the last step's result.
         /// </summary>
         private void EarlyUpdate() {
-            squeezedThisFrame = false;
+            latchFromLastFrame = true;
         }
 
         private void OnCollisionStay(Collision collision) {
@@ -52,6 +54,10 @@ namespace LanleVan.Framework.Physics {
         }
 
         void LateFixedUpdate() {
+            if (latchFromLastFrame) {
+                squeezedThisFrame = false;
+                latchFromLastFrame = false;
+            }
             if (IsSqueezed()) {
                 squeezedThisFrame = true;
             }

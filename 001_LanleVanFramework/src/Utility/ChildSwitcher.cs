@@ -43,7 +43,8 @@ namespace LanleVan.Framework.Utility
 			children.Sort((a, b) => a.name.CompareTo(b.name));
 			ActiveChildIndex = 0;
 			// Only the first child by name starts active; the loop above deactivated every child.
-			children[ActiveChildIndex].SetActive(true);
+			if (children.Count > 0)
+				children[ActiveChildIndex].SetActive(true);
 		}
 		
 		public void SetActiveChild(int index)

@@ -74,7 +74,7 @@ namespace LanleVan.Framework.Utility
 		public static string StripOutComments(string input)
 		{
 			string blockComments = @"/\*(.*?)\*/";
-			string lineComments = @"//(.*?)\r?\n";
+			string lineComments = @"//(.*?)(\r?\n|$)";
 			// String literals are matched in the same pass, so comment markers inside them, as in
 			// "a//b", are left alone.
 			string strings = @"""((\\[^\n]|[^""\n])*)""";
@@ -82,10 +82,10 @@ namespace LanleVan.Framework.Utility
 			string verbatimStrings = @"@(""[^""]*"")+";
 
 			string noComments = Regex.Replace(input, blockComments + "|" + lineComments + "|" + strings + "|" + verbatimStrings,delegate(Match me) {
-				// The line-comment pattern consumes the line break, so a newline is put back;
-				// block comments are removed outright.
+				// The line-comment pattern consumes the line break, so a newline is put back (none
+				// for a comment on the last line); block comments are removed outright.
 				if (me.Value.StartsWith("/*") || me.Value.StartsWith("//"))
-					return me.Value.StartsWith("//") ? System.Environment.NewLine : "";
+					return me.Value.StartsWith("//") && me.Value.EndsWith("\n") ? System.Environment.NewLine : "";
 				// Keep the literal strings
 				else
 					return me.Value;
