@@ -152,9 +152,8 @@ namespace LanleVan.Framework.Localization
 		public static string StripOutComments(string input)
 		{
 			var blockComments = @"/\*(.*?)\*/";
-			// A // comment on the last line with no newline after it is not matched and stays in
-			// the text.
-			var lineComments = @"//(.*?)\r?\n";
+			// A // comment on the last line, with no newline after it, is matched too.
+			var lineComments = @"//(.*?)(\r?\n|$)";
 
 			var strings = @"""((\\[^\n]|[^""\n])*)""";
 			var verbatimStrings = @"@(""[^""]*"")+";
@@ -163,7 +162,7 @@ namespace LanleVan.Framework.Localization
 					blockComments + "|" + lineComments + "|" + strings + "|" + verbatimStrings,
 					me => {
 						if (me.Value.StartsWith("/*") || me.Value.StartsWith("//"))
-							return me.Value.StartsWith("//") ? Environment.NewLine : "";
+							return me.Value.StartsWith("//") && me.Value.EndsWith("\n") ? Environment.NewLine : "";
 						// Keep the literal strings
 						return me.Value;
 					},
