@@ -155,6 +155,33 @@ namespace LanleVan.Tests
             Assert.Contains("[]", Do("wait 0.1"));
             Assert.Contains("field:", Do("click "));
             Assert.True(ConsoleVisual.IsVisible);
+
+            // Four three-finger taps show a hidden console, and create one that is not there.
+            Do("key BackQuote");
+            ThreeFingerTaps();
+            Assert.True(ConsoleVisual.IsVisible);
+            ConsoleVisual.Destroy();
+            ThreeFingerTaps();
+            Assert.True(ConsoleVisual.IsVisible);
+
+            // On a phone the typed line runs when the on-screen keyboard closes.
+            StandIn.Platform = RuntimePlatform.Android;
+            StandIn.KeyboardVisible = true;
+            Do("type dump");
+            StandIn.KeyboardVisible = false;
+            Assert.Contains("dumped", Do("wait 0.1"));
+        }
+
+        private static void ThreeFingerTaps()
+        {
+            for (int tap = 0; tap < 4; tap++)
+            {
+                for (int finger = 0; finger < 3; finger++) StandIn.SetTouch(finger, new Vector2(10f * finger, 10f));
+                StandIn.Frame();
+                for (int finger = 0; finger < 3; finger++) StandIn.EndTouch(finger);
+                StandIn.Frame();
+                StandIn.Frame();
+            }
         }
 
         [Fact]
@@ -332,6 +359,14 @@ namespace LanleVan.Tests
             fader.SetOpacity(0.25f);
             StandIn.Frame();
             Assert.Equal(new Color(0f, 0f, 1f, 0.25f), GUI.color);
+
+            // A zero-length fade after a fade-in ends in the target colour at full opacity.
+            fader.StartCoroutine(fader.FadeIn(0.5f));
+            StandIn.Run(1f);
+            fader.SetTargetColor(Color.green);
+            fader.StartCoroutine(fader.FadeTo(1f, 0f));
+            StandIn.Run(0.1f);
+            Assert.Equal(Color.green, GUI.color);
         }
 
         [Fact]
@@ -364,7 +399,7 @@ namespace LanleVan.Tests
         [InlineData("pair 3", "Bad Input: Invalid number of paramaters!\nCommand Usage: pair <Int32>n <Boolean>b")]
         [InlineData("maxsize", "Bad Input: Command expected paramaters to be specified!\nCommand Usage: maxsize <Int32>size")]
         [InlineData("nothing", "null")]
-        [InlineData("help Pair", "The command named 'Pair' does not exist!")]
+        [InlineData("help Pair", "Command: Pair\n\nNo documentation available.\n\nusage: Pair <Int32>n <Boolean>b")]
         [InlineData("help pair", "Command: pair\n\nNo documentation available.\n\nusage: pair <Int32>n <Boolean>b")]
         public void ConsoleParsesAndConvertsCommandLines(string input, string expected)
         {
@@ -457,11 +492,11 @@ namespace LanleVan.Tests
         {
             GameConsole.ExecuteCommand("maxsize 2");
             GameConsole.Log("a\nb\nc\nd");
-            Assert.Equal("b\nc\nd\n", Dump());
+            Assert.Equal("c\nd\n", Dump());
 
             CrashLogRecorder recorder = new CrashLogRecorder { MaximumEntries = 3 };
             for (int i = 0; i < 6; i++) Debug.Log("entry " + i);
-            Assert.Equal(new[] { "entry 2", "entry 3", "entry 4", "entry 5" }, recorder.GetCrashLog(0, "", "", "", "").RuntimeTrace.Select(e => e.Condition).ToArray());
+            Assert.Equal(new[] { "entry 3", "entry 4", "entry 5" }, recorder.GetCrashLog(0, "", "", "", "").RuntimeTrace.Select(e => e.Condition).ToArray());
 
             StartExample();
             StandIn.Press(KeyCode.BackQuote);

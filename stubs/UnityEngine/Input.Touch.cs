@@ -1,5 +1,5 @@
-// Stand-in for Unity's touch input (Touch, TouchPhase, Input.touches) and the platform switch a
-// test needs to reach the touch path. Tests hold fingers down with StandIn.SetTouch and lift them
+// Stand-in for Unity's touch input (Touch, TouchPhase, Input.touches, TouchScreenKeyboard.visible)
+// and the platform switch a test needs to reach the touch path. Tests hold fingers down with StandIn.SetTouch and lift them
 // with StandIn.EndTouch; each frame reports them as Unity does: Began on the first frame, then
 // Moved or Stationary, Ended on the frame after the lift.
 using System.Collections.Generic;
@@ -25,6 +25,12 @@ namespace UnityEngine
         public static Touch GetTouch(int index) { return TouchScreen.Current[index]; }
     }
 
+    /// <summary>The on-screen keyboard: only whether it shows, which a test sets with StandIn.KeyboardVisible.</summary>
+    public class TouchScreenKeyboard
+    {
+        public static bool visible { get; internal set; }
+    }
+
     internal static class TouchScreen
     {
         /// <summary>Fingers the test holds down, by id.</summary>
@@ -34,12 +40,13 @@ namespace UnityEngine
 
         static TouchScreen()
         {
-            Engine.OnReset += () => { Held.Clear(); _current = new Touch[0]; _frame = -1; Application.platform = RuntimePlatform.WindowsPlayer; };
+            Engine.OnReset += () => { Held.Clear(); _current = new Touch[0]; _frame = -1; TouchScreenKeyboard.visible = false; Application.platform = RuntimePlatform.WindowsPlayer; };
             // A frame in which nobody reads the touches still moves them on.
             Engine.Tickers.Add((scaled, unscaled) => Refresh());
         }
 
         internal static void SetPlatform(RuntimePlatform platform) { Application.platform = platform; }
+        internal static void SetKeyboard(bool visible) { TouchScreenKeyboard.visible = visible; }
 
         internal static Touch[] Current { get { Refresh(); return _current; } }
 
@@ -87,5 +94,12 @@ namespace UnityEngine
 
         /// <summary>Lifts the finger: the next frame reports it Ended.</summary>
         public static void EndTouch(int fingerId) { TouchScreen.Held.Remove(fingerId); }
+
+        /// <summary>Shows or hides the on-screen keyboard (hidden until a test shows it; reset hides it).</summary>
+        public static bool KeyboardVisible
+        {
+            get { return TouchScreenKeyboard.visible; }
+            set { TouchScreen.SetKeyboard(value); }
+        }
     }
 }

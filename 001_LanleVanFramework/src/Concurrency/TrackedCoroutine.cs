@@ -31,11 +31,12 @@ namespace LanleVan.Framework.Concurrency
 			{
 				foreach(KeyValuePair<string, TrackedCoroutine> pair in stringCalls[caller])
 				{
-					// Only routines started by name are removed here; enumerator-based entries
-					// stay listed after the stop.
-					routines.Remove(pair.Value);
+					pair.Value.refCount = 0;
 				}
 			}
+			// The stopped wrappers never clear their entries, so every entry of this caller goes
+			// here: enumerator-based ones and each repeat of a named one.
+			routines.RemoveAll(tc => ReferenceEquals(tc.caller, caller));
 			caller.StopAllCoroutines();
 		}
 
@@ -45,7 +46,10 @@ namespace LanleVan.Framework.Concurrency
 			{
 				if(stringCalls[caller].ContainsKey(name))
 				{
-					routines.Remove(stringCalls[caller][name]);
+					// The stopped wrappers never clear their entries, so each repeat goes here.
+					TrackedCoroutine tc = stringCalls[caller][name];
+					routines.RemoveAll(r => r == tc);
+					tc.refCount = 0;
 				}
 			}
 			// Stops by name, so only coroutines started with a string name are affected.

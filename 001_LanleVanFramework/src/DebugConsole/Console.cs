@@ -50,8 +50,7 @@ namespace LanleVan.Framework.DebugConsole
             }
             set
             {
-                // Negative sizes clamp to 0. With 0 the history still keeps about one line,
-                // because trimming happens before each add.
+                // Negative sizes clamp to 0.
                 _msgHistorySize = (value > 0 ? value : 0);
             }
         }
@@ -107,13 +106,13 @@ namespace LanleVan.Framework.DebugConsole
 
             for (int i = 0; i < lines.Length; i++)
             {
-                // The trim happens before the add, so the list can hold _msgHistorySize + 1
-                // entries. With the default of 600, up to 601 lines stay. Only one entry goes per
-                // line, so lowering the size shrinks the list gradually.
+                // The trim happens after the add, so the list holds at most _msgHistorySize
+                // entries. Only one entry goes per line, so lowering the size shrinks the list
+                // gradually.
+                UpdateLog(lines[i], color);
+
                 if (_msgHistory.Count > _msgHistorySize)
                     _msgHistory.RemoveAt(0);
-
-                UpdateLog(lines[i], color);
             }
         }
 
@@ -322,6 +321,13 @@ namespace LanleVan.Framework.DebugConsole
                 if (cmdInfo != null && cmd != null)
                     LogError("Command Usage: {0} {1}", cmdInfo.Command, cmd);
             }
+            catch (OverflowException ex)
+            {
+                LogError("Bad Input: {0}", ex.Message);
+
+                if (cmdInfo != null && cmd != null)
+                    LogError("Command Usage: {0} {1}", cmdInfo.Command, cmd);
+            }
         }
 
         /// <summary>
@@ -391,9 +397,8 @@ namespace LanleVan.Framework.DebugConsole
                 for (int i = 0; i < commands.Length; i++)
                 {
                     CallbackInfo callback;
-                    // Names given to help are looked up as typed, without lower-casing. Mixed-case
-                    // names will report "does not exist".
-                    if (_commands.TryGetValue(commands[i], out callback))
+                    // Keys are stored lower-cased, so the name is lower-cased for the lookup.
+                    if (_commands.TryGetValue(commands[i].ToLower(), out callback))
                     {
                         var description = callback.GetDescription();
 

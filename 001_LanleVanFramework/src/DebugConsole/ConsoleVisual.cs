@@ -56,7 +56,7 @@ namespace LanleVan.Framework.DebugConsole
 
         //Input History
         private List<string> _inputHistory;
-        private static int _inputHistorySize;
+        private static int _inputHistorySize = DefaultInputHistorySize;
         private int _inputHistoryPosition;
         private float _contentHeight;
         private bool _isKeyboardVisible = false;
@@ -74,7 +74,6 @@ namespace LanleVan.Framework.DebugConsole
         {
             _inputHistory = new List<string>();
 
-            _inputHistorySize = DefaultInputHistorySize;
             _inputHistoryPosition = 0;
 
             // Load Input History
@@ -238,8 +237,8 @@ namespace LanleVan.Framework.DebugConsole
 
             // custom skin for the scrollbar slider
             if (Console.MessageHistory.Count == 0f) GUI.enabled = false; // sets skin to disabled skin for slider.
-            var oldScrollbarSkin = GUI.skin.verticalScrollbar;
-            var oldThumbSkin = GUI.skin.verticalScrollbarThumb;
+            var oldScrollbarSkin = GUI.skin.verticalSlider;
+            var oldThumbSkin = GUI.skin.verticalSliderThumb;
             GUI.skin.verticalSlider = _scrollbarStyle;
             GUI.skin.verticalSliderThumb = _thumbStyle;
 
@@ -274,9 +273,11 @@ namespace LanleVan.Framework.DebugConsole
                 if (Event.current.type == EventType.KeyUp || Event.current.type == EventType.KeyDown)
                     Log.Warning(Event.current.keyCode + "," + Event.current.type);
 
-                if (_isKeyboardVisible != _isKeyboardVisible)
+                if (_isKeyboardVisible != TouchScreenKeyboard.visible)
                 {
-                    ExecuteCommand();
+                    _isKeyboardVisible = TouchScreenKeyboard.visible;
+                    if (!_isKeyboardVisible)
+                        ExecuteCommand();
                 }
             }
 
@@ -512,15 +513,9 @@ namespace LanleVan.Framework.DebugConsole
                     {
                         ResetTouch();
 
-                        // The gesture only toggles an existing, active console, so it can hide the
-                        // console but never create or show it.
-                        if (_instance != null)
-                        {
-                            if (_instance.gameObject.activeInHierarchy)
-                            {
-                                Toggle<T>();
-                            }
-                        }
+                        // The gesture toggles the console, creating it first if needed, so it can show
+                        // a hidden console as well as hide a visible one.
+                        Toggle<T>();
                     }
                 }
             }

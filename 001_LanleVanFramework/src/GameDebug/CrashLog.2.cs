@@ -356,12 +356,12 @@ namespace LanleVan.Framework.GameDebug
         /// </summary>
         private void OnApplicationLog(LogEventArgs args)
         {
-            // Drops the oldest entry before appending, so the list stays a sliding window of the
-            // newest messages in arrival order.
+            // Drops the oldest entry after appending, so the list stays a sliding window of the
+            // newest MaximumEntries messages in arrival order.
+            _log.Add(args);
+
             if(_log.Count > MaximumEntries)
                 _log.RemoveAt(0);
-
-            _log.Add(args);
         }
 
         /// <summary>

@@ -166,9 +166,8 @@ namespace LanleVan.Framework.Log
 							continue;
 						
 						string formatedMsg = null;
-						// This checks the original flag, not modGenerateTrace, so a filter
-						// changing the trace flag has no effect here.
-						if (generateTrace)
+						// The filters' trace flag decides, so a filter can add or drop the trace.
+						if (modGenerateTrace)
 						{
 							if (stackTraceString == null)
 							{
