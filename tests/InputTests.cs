@@ -201,10 +201,15 @@ namespace LanleVan.Tests
             StandIn.Platform = RuntimePlatform.Android;
             int ons = 0;
             Messenger.Accept<DoubleInputListener.UpdateDelegate>(DoubleInputListener.ACTIVATE_MESSAGE, d => ons++);
-            Begin(new DoubleInputListener(DoubleInputListener.DEFAULT_DELAY));
+            DoubleInputListener dbl = new DoubleInputListener(DoubleInputListener.DEFAULT_DELAY);
+            Begin(dbl);
 
             Touch(0, 100, 100);
             StandIn.Run(0.15f);
+            // The aborted press, still held, is not reported consumed.
+            TrackedInput[] held = new TrackedInput[InputManager.MAX_INPUTS];
+            held[0].SetInput(0, TouchPhase.Began, new Vector2(100, 100));
+            Assert.False(dbl.ProcessInput(held));
             Touch(1, 200, 100);
             Touch(2, 300, 100);
             StandIn.Run(0.1f);

@@ -71,6 +71,21 @@ namespace LanleVan.Tests
                 Assert.True(pool[2].isPlaying && pool[2].loop);
                 SoundManager.StopClip(hum);
                 Assert.False(pool[2].isPlaying);
+
+                // A source that followed a target, reused for a clip that does not follow, stays put
+                // and keeps playing when that target dies.
+                GameObject probe = new GameObject("Probe");
+                SoundManager.PlayClipAt(beep, probe);
+                StandIn.Run(1.1f);
+                AudioClip tick = Clip("tick", 10f);
+                for (int i = 0; i < 30; i++) SoundManager.Play2DClip(tick);
+                Assert.Equal(tick, pool[3].clip);
+                probe.transform.position = new Vector3(0, 9, 0);
+                StandIn.Frame();
+                Assert.Equal(Vector3.zero, pool[3].transform.position);
+                UnityEngine.Object.Destroy(probe);
+                StandIn.Run(0.1f);
+                Assert.Equal(30, Playing(sm, tick).Length);
             }
             finally
             {
@@ -112,6 +127,26 @@ namespace LanleVan.Tests
             StandIn.Run(1.2f);
             Assert.Equal(1, complete);
             Assert.Null(sm.GetCurrentMusic());
+
+            // A start inside the opening goes on to the loop when the opening ends; a start past
+            // the opening, or a return to the song while it fades out of its loop, plays the loop
+            // where it was.
+            MusicSequence song = new MusicSequence(opening, loop);
+            sm.FadeToMusic(song, 0.5f, 0f, 1f);
+            StandIn.Run(0.6f);
+            Assert.Equal(loop, sm.GetCurrentMusic());
+            Assert.True(sm.musicStateQueue.GetHeadElement().Source.isPlaying);
+            sm.StopMusic();
+            sm.FadeToMusic(song, 1.5f, 0f, 1f);
+            Assert.Equal(loop, sm.GetCurrentMusic());
+            Assert.InRange(sm.GetCurrentMusicTime(), 1.45f, 1.55f);
+            StandIn.Run(0.2f);
+            sm.FadeToMusic(menu, 1f, 1f);
+            StandIn.Run(0.4f);
+            sm.FadeToMusic(song, 1f, 1f);
+            Assert.Equal(loop, sm.GetCurrentMusic());
+            Assert.InRange(sm.GetCurrentMusicTime(), 2.05f, 2.15f);
+            sm.StopMusic();
 
             sm.PlayAmbient(wind);
             StandIn.Run(1f);
@@ -189,6 +224,12 @@ namespace LanleVan.Tests
             StandIn.Run(0.5f);
             SoundEventListener.PlaySoundIfStopped(hero, local, a, 1f);
             Assert.InRange(local.time, 0.45f, 0.55f);
+            steps.Random = false;   // a collection asked again keeps the clip of its own that plays
+            SoundEventListener.PlaySoundIfStopped(hero, local, steps, 1f);
+            StandIn.Run(0.2f);
+            SoundEventListener.PlaySoundIfStopped(hero, local, steps, 1f);
+            Assert.Equal(a, local.clip);
+            Assert.InRange(local.time, 0.65f, 0.75f);
 
             new GameObject("Ears").AddComponent<AudioListener>();
             GameObject engine = new GameObject("Engine");

@@ -75,6 +75,9 @@ namespace LanleVan.Framework.Sound
 
             foreach (AudioSource source in _audioSourcesToCheck) 
             {
+                // A source destroyed without being removed is skipped.
+                if (source == null)
+                    continue;
                 Vector3 sourcePos = source.gameObject.transform.position;
                 // We don't need exact distance, so leave out the sqrt
                 double distance = Math.Pow(listenerPos.x-sourcePos.x,2) + Math.Pow(listenerPos.y-sourcePos.y, 2) + Math.Pow(listenerPos.z-sourcePos.z, 2);

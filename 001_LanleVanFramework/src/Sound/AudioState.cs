@@ -23,6 +23,7 @@ namespace  LanleVan.Framework.Sound {
 
         private float fadeDuration;
         private float fadeDirection;
+        private float sequenceStartTime;
 
         public MusicSequence Sequence { get; private set; }
         public Action CompleteCallback { get; set; }
@@ -76,7 +77,7 @@ namespace  LanleVan.Framework.Sound {
                 // resumes the fade at the same fraction: with fadeDuration 2 and Percent 0.25,
                 // StartTime = now − 0.5, and 0.5/2 = 0.25.
                 if (position == 0 && Percent > 0) {
-                    position = Source.time;
+                    position = Source.time + (PlaybackState == AudioPlaybackState.PlayingLoop ? Sequence.OpeningLength : 0);
                      positionOffset = fadeDuration * Percent;
                     startVolume = Source.volume;
                 }
@@ -92,12 +93,7 @@ namespace  LanleVan.Framework.Sound {
             Sequence = sequence;
 
             // Setup up the sound
-            if (sequence.opening != null) {
-                // Wrap the playback position to the opening of the sound, if that's what we have
-                if (position > sequence.OpeningLength) {
-                    position -= sequence.OpeningLength;
-                }
-
+            if (sequence.opening != null && position <= sequence.OpeningLength) {
                 // Play opening
                 PlaybackState = AudioPlaybackState.PlayingOpening;
                 Source.clip = sequence.opening;
@@ -105,7 +101,8 @@ namespace  LanleVan.Framework.Sound {
                 Source.loop = false;
             }
             else {
-                // Play loop right away
+                // Play loop right away, past the opening if the position is beyond it
+                position -= sequence.OpeningLength;
                 PlaybackState = AudioPlaybackState.PlayingLoop;
                 Source.clip = sequence.loop;
                  Clip = sequence.loop;
@@ -114,9 +111,10 @@ namespace  LanleVan.Framework.Sound {
 
             this.fadeDuration = fadeDuration;
             TargetVolume = targetVolume;
-            // StartTime is also the clock SequenceUpdate uses to switch from the opening to the
-            // loop.
+            // SequenceUpdate switches from the opening to the loop by sequenceStartTime, which
+            // counts from the position the opening starts at; FadeOut leaves it alone.
             StartTime = Time.time - positionOffset;
+            sequenceStartTime = Time.time - position;
              Percent = 0;
             fadeDirection = 1;       // Fade in
             Source.volume = startVolume;
@@ -151,7 +149,7 @@ namespace  LanleVan.Framework.Sound {
         private void SequenceUpdate() {
             // Switch over to loop from opening?
             if (PlaybackState == AudioPlaybackState.PlayingOpening) {
-                float endTime = StartTime + Sequence.OpeningLength;
+                float endTime = sequenceStartTime + Sequence.OpeningLength;
                 // The switch is timed by Time.time, not by the source's playback. The callback
                 // fires before the state becomes Complete, and with Clip null, Update does nothing
                 // after that.
@@ -194,6 +192,7 @@ namespace  LanleVan.Framework.Sound {
                     if (Percent == 0) {
                         fadeDirection = 0;
                         Source.Stop();
+                        PlaybackState = AudioPlaybackState.Stopped;
                     }
                 }
 

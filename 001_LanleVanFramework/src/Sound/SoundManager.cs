@@ -94,7 +94,9 @@ namespace LanleVan.Framework.Sound {
                 if (cl == null) {
                     SoundCollection sc = obj as SoundCollection;
                     if (sc != null) {
-                        cl = sc.GetNextSound();
+                        // A clip of the collection that is still playing is kept, not replaced by
+                        // the next one.
+                        cl = audio.isPlaying && Array.IndexOf(sc.Sounds, audio.clip) >= 0 ? audio.clip : sc.GetNextSound();
                     }
                 }
 
@@ -292,7 +294,7 @@ namespace LanleVan.Framework.Sound {
 
         public void PlayMusic(AudioClip clip, bool loop, float volumeOverride = -1) {
             if (GetCurrentMusic() == clip) {
-                Log.Debug("Already playing music " + clip.name);
+                Log.Debug("Already playing music " + (clip == null ? "none" : clip.name));
             } else {
                 // Everything is stopped hard before the new track starts at zero fade time, so two
                 // tracks never overlap here.
@@ -522,6 +524,11 @@ namespace LanleVan.Framework.Sound {
 
                     Instance._followAudioSourcesToAudioData[s] = data;
                     Instance._followAudioData.Add(data);
+                } else if (Instance._followAudioSourcesToAudioData.ContainsKey(s)) {
+                    // A reused source drops the follow entry of its older clip, so the new clip
+                    // neither moves with that target nor is stopped when it dies.
+                    Instance._followAudioData.Remove(Instance._followAudioSourcesToAudioData[s]);
+                    Instance._followAudioSourcesToAudioData.Remove(s);
                 }
 
                 if (doneCallback != null) {

@@ -17,12 +17,12 @@ namespace LanleVan.Framework.InputManagement.InputCollectors
             Touch[] touches = Input.touches;
             foreach (Touch t in touches)
             {
-                // An out-of-range finger id logs a warning and ends collection for this frame, so
-                // touches after it in the array are not stored.
+                // An out-of-range finger id logs a warning and is skipped; touches after it in the
+                // array are still stored.
                 if (t.fingerId >= InputManager.MAX_INPUTS)
                 {
                     Log.Warning("Bad Touch ID: " + t.fingerId);
-                    return;
+                    continue;
                 }
 
                 inputs[t.fingerId].SetInput(t);

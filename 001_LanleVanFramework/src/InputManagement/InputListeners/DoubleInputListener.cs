@@ -339,9 +339,9 @@ namespace LanleVan.Framework.InputManagement.InputListeners
         /// <returns>True if the input was consumed, false otherwise</returns>
         private bool AbortedProcess(TrackedInput[] inputs)
         {
-            // While the aborted press is still down every input is reported consumed; a pair only
-            // forms after it lifts.
-            if (inputs[abortedIndex].Active) return true;
+            // While the aborted press is still down no input is reported consumed, so others may
+            // take it as a single input; a pair only forms after it lifts.
+            if (inputs[abortedIndex].Active) return false;
             firstIndex = GetFirstInputIndex(inputs);
             secondIndex = GetSecondInputIndex(inputs);
             if (firstIndex >= 0 && secondIndex >= 0)

@@ -225,9 +225,9 @@ namespace LanleVan.Framework.InputManagement.InputListeners
                         tapTimes[a] = Time.time;
                         lastTapTime = Time.realtimeSinceStartup;
 					
-                        // Returns after the first valid tap, so other inputs ending in the same
-                        // frame are not examined on this path.
-                        return true;
+                        // Goes on to the next input, so other inputs ending in the same frame are
+                        // reported too.
+                        continue;
                     }
 
                     //check if tap is an object tap
