@@ -56,7 +56,7 @@ namespace LanleVan.Framework.InputManagement
                     else
                     {
                         // Marks the next Update as the first after enabling, so presses ended
-                        // during that frame are not cleared before listeners see them.
+                        // during that frame are cleared before listeners see them.
                         wasEnabled = false;
                     }
                 }
@@ -219,8 +219,8 @@ namespace LanleVan.Framework.InputManagement
             //disabled on THIS frame...
             if (!wasEnabled)
             {
-                // On every frame except the first after enabling, the ended-this-frame flag is
-                // cleared before listeners run.
+                // Only on the first frame after enabling is the ended-this-frame flag cleared
+                // before listeners run; TrackedInput.Update clears it on every other frame.
                 for (i = 0; i < trackedInput.Length; i++) trackedInput[i].EndedThisFrame = false;
             }
             for (i = 0; i < listenerStack.Listeners.Count; i++) listenerStack.Listeners[i].Update(elapsed);
