@@ -4,6 +4,7 @@ using LanleVan.Framework.Configuration;
 using LanleVan.Framework.Managers;
 using LanleVan.Framework.Messenger;
 using LanleVan.Framework.Sound;
+using LanleVan.Framework.State;
 using LanleVan.Framework.Utility;
 using LanleVan.OrionTrail.Game;
 using LanleVan.OrionTrail.Inventory;
@@ -95,6 +96,14 @@ namespace LanleVan.Tests
             Assert.Contains("PRESS ANY KEY", screen);
             Assert.DoesNotContain("[Play]", screen);
             Assert.Empty(StandIn.Errors);
+
+            // A second manager of a registered type fails to initialize, and its shutdown leaves
+            // the registered one in place.
+            PlayerManager player = Player;
+            PlayerManager duplicate = new GameObject("Duplicate").AddComponent<PlayerManager>();
+            Assert.Throws<System.InvalidOperationException>(() => duplicate.Initialize());
+            duplicate.Shutdown();
+            Assert.Same(player, Player);
         }
 
         [Fact]
@@ -192,6 +201,21 @@ namespace LanleVan.Tests
 
             StandIn.Run(10f);
             Assert.Equal(State.Encounter, CurrentState);
+
+            // Seven ids: the last page shows one card and closes after its pick; two ids: one page.
+            OfficerPickerUI picker = UIManager.Instance.OfficerPicker;
+            picker.Show();
+            picker.SetOfficerPicker(offered.Take(7).Select(o => o.ID).ToList());
+            Assert.True(StandIn.Click("Officer1") && StandIn.Click("Officer1"));
+            Assert.False(Card<OfficerCard>("Officer2").gameObject.activeSelf);
+            Assert.True(StandIn.Click("Officer1"));
+            Assert.False(picker.IsDisplayed);
+            Assert.Equal(new[] { offered[0], offered[3], offered[6] }, Player.CurrentOfficers.Skip(3));
+            picker.Show();
+            picker.SetOfficerPicker(offered.Take(2).Select(o => o.ID).ToList());
+            Assert.True(StandIn.Click("Officer2"));
+            Assert.False(picker.IsDisplayed);
+            Assert.Equal(new[] { offered[0], offered[3], offered[6], offered[1] }, Player.CurrentOfficers.Skip(3));
         }
 
         [Fact]
@@ -218,6 +242,17 @@ namespace LanleVan.Tests
             StandIn.Run(6f);
             Assert.False(UIManager.Instance.MainMenu.Background.ShouldScroll);
             Assert.Equal(State.Encounter, CurrentState);
+
+            // Each loss plays its animation on a group that is shown (food first refilled, as it was emptied above).
+            ResourceComsuptionUI consumption = UIManager.Instance.MainMenu.ResourceComsuption;
+            Player.UpdateFuel(-1);
+            Assert.True(consumption.FuelComsuptionParent.animation.IsPlaying("FuelLoss"));
+            Player.UpdateFood(5f);
+            Player.UpdateFood(-1f);
+            Assert.True(consumption.FoodComsuptionParent.animation.IsPlaying("FoodLoss") && consumption.FoodIcon.animation.IsPlaying("FoodLossIcon"));
+            consumption.FoodComsuptionParent.animation.Stop();
+            Player.UpdateCrew(-1f);
+            Assert.True(consumption.FoodComsuptionParent.animation.IsPlaying("FoodLoss") && consumption.CrewIcon.activeInHierarchy);
         }
 
         [Fact]
@@ -241,6 +276,9 @@ namespace LanleVan.Tests
             Assert.Contains(outcome.Description, screen);
             Assert.Equal(new[] { stat.Type.ToString().ToUpper() }, new[] { "ATTACK", "DEFENSE", "SCIENCE", "DIPLOMACY", "LUCK" }.Where(screen.Contains));
             Assert.Contains(outcome.ResultDescription, Act("click OK"));
+            // A phrase naming the ship and a resource is listed once under the ship.
+            result.Effects.ParseAndSetImages("Ship Hull -1");
+            Assert.Equal(1, result.Effects.Portraits[0].GetComponent<EncounterResultIconManager>().Hull.Count(h => h.activeSelf));
             Assert.Equal(roll + bonus >= 13 ? new[] { fuel + 30, hull } : new[] { fuel, hull - 1 }, new[] { Player.Resources.Fuel, Player.CurrentShip.Hull });
             Act("click OK");
             Assert.NotEqual(State.PickingOfficers, CurrentState);
@@ -293,6 +331,22 @@ namespace LanleVan.Tests
             Assert.Contains("[PlayAgain]", screen);
             Assert.Equal("TheirContinuingMission", Music);
             Assert.False(CustomScreenFader.Instance.gameObject.activeSelf);
+
+            // A fade replaced before its end stops waiting, so its callback does not fire when a
+            // later fade reaches its alpha.
+            CustomScreenFader fader = CustomScreenFader.Instance;
+            int replaced = 0, last = 0;
+            fader.FadeOut(1f, () => { });
+            StandIn.Run(2f);
+            fader.FadeIn(2f, () => replaced++);
+            StandIn.Run(1f);
+            fader.FadeOut(1f, () => { });
+            StandIn.Run(2f);
+            Assert.True(fader.gameObject.activeSelf);
+            fader.FadeIn(1f, () => last++);
+            StandIn.Run(2f);
+            Assert.Equal(new[] { 0, 1 }, new[] { replaced, last });
+            Assert.False(fader.gameObject.activeSelf);
 
             Assert.Contains("CHOOSE A MISSION", Act("click PlayAgain"));
             Assert.Equal(State.PickingMission, CurrentState);
@@ -361,6 +415,16 @@ namespace LanleVan.Tests
             Assert.True(first.IsPlaying("Dismiss") && second.IsPlaying("BringIn"));
             StandIn.Click("HudOfficer2");
             Assert.True(second.IsPlaying("Dismiss"));
+
+            // Once an officer leaves, a press plays on the card that now shows the next one.
+            Player.RemoveOfficer(Player.CurrentOfficers[0].ID);
+            UIManager.Instance.MainMenu.UpdateHUD();
+            StandIn.Click("HudOfficer1");
+            Assert.True(first.IsPlaying("BringIn") && !second.IsPlaying("BringIn"));
+
+            // A bar destroyed by other code is made again when asked for.
+            Object.DestroyImmediate(bar.gameObject);
+            Assert.False(UIManager.Instance.MainMenu.AttackLocator.GetInstance<StatBar>() == null);
         }
         #endregion
 
@@ -482,6 +546,35 @@ namespace LanleVan.Tests
 
             Assert.Equal(officerScience, officer.GetStatValue(StatType.Science));
             Assert.Equal(shipLuck, ship.GetStatValue(StatType.Luck));
+            Assert.Null(Record.Exception(() => Player.ResetStats()));
+        }
+
+        private class LeavingOfficers : FSMState<GameManager, State>
+        {
+            public override void Enter() { }
+            public override void Exit() { FSM.Request(State.Encounter, InTransitionHandler.QueueRequest); }
+        }
+
+        private class Staying : FSMState<GameManager, State>
+        {
+            public override void Enter() { }
+            public override void Exit() { }
+        }
+
+        [Fact]
+        public void StateMachine_ChecksARequestQueuedOnExitFromTheStateEntered()
+        {
+            StartGame();
+            FiniteStateMachine<GameManager, State> fsm = FiniteStateMachine<GameManager, State>.GenerateFSM(GameManager.Instance,
+                new Dictionary<State, System.Type> { { State.PickingOfficers, typeof(LeavingOfficers) }, { State.Traveling, typeof(Staying) }, { State.Encounter, typeof(Staying) } },
+                State.PickingOfficers);
+            fsm.AddTransition(State.PickingOfficers, State.Traveling);
+            fsm.AddTransition(State.Traveling, State.Encounter);
+
+            fsm.Request(State.Traveling);
+
+            Assert.Equal(State.Encounter, fsm.CurrentState);
+            Assert.Equal(State.Traveling, fsm.PreviousState);
         }
 
         [Fact]

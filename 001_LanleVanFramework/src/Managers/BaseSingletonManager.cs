@@ -16,9 +16,8 @@ namespace LanleVan.Framework.Managers
         // Initializes a new instance of the LanleVan.Framework.Managers.BaseSingletonManager<T> class.
         protected BaseSingletonManager()
         {
-            // Clearing here means constructing a second instance drops the registered singleton,
-            // so "Initialize" on the new object will not see a duplicate.
-            BaseSingletonManager<T>.Instance = default(T);
+            // The registered singleton is left alone, so "Initialize" on a second instance sees the
+            // duplicate.
         }
 
         //
@@ -49,8 +48,9 @@ namespace LanleVan.Framework.Managers
         public override void Shutdown()
         {
             // Cleared before base shutdown so static callers stop reaching a manager that is being
-            // torn down.
-            BaseSingletonManager<T>.Instance = default(T);
+            // torn down; a manager that is not the registered one leaves it in place.
+            if (_instance == (T)this)
+                BaseSingletonManager<T>.Instance = default(T);
             base.Shutdown();
         }
 

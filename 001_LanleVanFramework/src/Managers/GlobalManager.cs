@@ -44,9 +44,9 @@ namespace LanleVan.Framework.Managers
         #region Static
 
         /// <summary>
-        /// Throws if T is already registered. The GameObject is marked DontDestroyOnLoad before
-        /// reparenting. The manager is initialised before its ObjectName is read, so the name may
-        /// depend on Initialize.
+        /// Throws if T is already registered. The GameObject's root is marked DontDestroyOnLoad
+        /// after reparenting, so a parent from an ordinary scene persists with it. The manager is
+        /// initialised before its ObjectName is read, so the name may depend on Initialize.
         /// </summary>
         public static T Register<T>(GameObject parentGO) where T : Component, IBaseManager
         {
@@ -60,12 +60,12 @@ namespace LanleVan.Framework.Managers
             else
             {
                 GameObject newManager = new GameObject("_newManager");
-                GameObject.DontDestroyOnLoad(newManager);
                 
                 if(parentGO != null)
                 {
                     newManager.ReparentTo(parentGO);
                 }
+                GameObject.DontDestroyOnLoad(newManager.transform.root.gameObject);
                 
                 manager = newManager.AddComponent<T>();
                 manager.Initialize();

@@ -336,8 +336,9 @@ namespace LanleVan.Framework.State
         /// </summary>
         private TEnum GetQueuedCurrentState()
         {
-            // Example: current Idle, queue [Walk, Run], returns Run.
-            return _requestedStateQueue.Count == 0 ? _currentState : _requestedStateQueue[_requestedStateQueue.Count - 1];
+            // Example: current Idle, queue [Walk, Run], returns Run. During a transition with an
+            // empty queue it is the state being entered, even while the old state's Exit runs.
+            return _requestedStateQueue.Count == 0 ? (_isInTransition ? _nextState : _currentState) : _requestedStateQueue[_requestedStateQueue.Count - 1];
         }
 
         /// <summary>

@@ -99,9 +99,9 @@ namespace LanleVan.OrionTrail.Game
 
         public void ResetStats()
         {
-            foreach(KeyValuePair<StatType, int> stat in CurrentStats)
+            foreach(StatType key in new List<StatType>(CurrentStats.Keys))
             {
-                CurrentStats[stat.Key] = 0;
+                CurrentStats[key] = 0;
             }
         }
 
@@ -111,8 +111,8 @@ namespace LanleVan.OrionTrail.Game
 
             if(o == null) {
                 Debug.LogWarning("officer is not valid " + crewID);
+                return;
             }
-            // Called even when the lookup failed, after the warning.
             o.Reset();
             
             CurrentOfficers.Add(o);
@@ -142,8 +142,8 @@ namespace LanleVan.OrionTrail.Game
             CurrentCaptain = InventoryManager.Instance.Captains.GetItem(id);
             if(CurrentCaptain == null) {
                 Debug.LogWarning("Captain is not valid " + id);
+                return;
             }
-            // Runs after the warning even when the captain was not found.
             CurrentCaptain.Reset ();
         }
 
@@ -151,7 +151,10 @@ namespace LanleVan.OrionTrail.Game
         {
             CurrentShip = InventoryManager.Instance.Ships.GetItem(id);
             if(CurrentShip == null)
+            {
                 Debug.LogWarning("Ship is not valid " + id);
+                return;
+            }
             
             // Starting amounts are added to what is already held and capped by this ship, so call
             // Reset first for a fresh run.

@@ -22,12 +22,15 @@ namespace LanleVan.OrionTrail.UI
         {
             emptyImage.canvasRenderer.SetAlpha(0.0f);
             gameObject.SetActive(true);
+            // A new fade replaces one still running, whose wait could otherwise never end.
+            StopAllCoroutines();
             StartCoroutine(Fade(1.0f, duration, callback, true));
         }
 
         public void FadeIn(float duration, System.Action callback)
         {
             // After fading to transparent, the object is deactivated so it stops drawing.
+            StopAllCoroutines();
             StartCoroutine(Fade(0.0f, duration, callback, false));   
         }
 
@@ -39,8 +42,9 @@ namespace LanleVan.OrionTrail.UI
         IEnumerator Fade(float toAlpha, float duration, System.Action callback, bool activeOnFinish)
         {
             emptyImage.CrossFadeAlpha(toAlpha, duration, false);
-            // The loop ends only when the alpha exactly equals the target, one check per frame.
-            while( emptyImage.canvasRenderer.GetAlpha() != toAlpha)
+            // The loop ends when the alpha reaches the target, within float rounding, one check per
+            // frame.
+            while( !Mathf.Approximately(emptyImage.canvasRenderer.GetAlpha(), toAlpha))
             {
                 yield return 0;
             }

@@ -219,7 +219,9 @@ namespace LanleVan.OrionTrail.UI
                     if (_targets.ContainsKey("ship"))
                     {
                         Debug.Log(s + " as Key detected. Adding to ship.");
-                        _targets["ship"].Add(str);
+                        // A phrase that also names the ship is already listed under it.
+                        if (!_targets["ship"].Contains(str))
+                            _targets["ship"].Add(str);
                         continue;
                     }
 

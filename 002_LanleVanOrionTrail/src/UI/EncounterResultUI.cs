@@ -139,7 +139,7 @@ namespace LanleVan.OrionTrail.UI
             StatsObj.SetActive(true);
             OKBtn.Text = "Continue";
             Description.text = outcome.Description;
-            if (encounter.Image != null)
+            if (encounter.ResultEncounterImage != null)
                 EncounterImage.sprite = encounter.ResultEncounterImage;
             Show();
         }

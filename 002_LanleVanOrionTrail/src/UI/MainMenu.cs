@@ -96,8 +96,8 @@ namespace LanleVan.OrionTrail.UI
         }
 
         /// <summary>
-        /// Refreshes everything from PlayerManager; safe to call repeatedly because card mappings
-        /// are only added when missing.
+        /// Refreshes everything from PlayerManager; safe to call repeatedly because each refresh
+        /// points every shown ID at the card that now shows it.
         /// </summary>
         public void UpdateHUD()
         {
@@ -160,10 +160,9 @@ namespace LanleVan.OrionTrail.UI
                 // Card 0 is reserved for the captain.
                 OfficersCardList[0].gameObject.SetActive(true);
                 OfficersCardList[0].SetData(PlayerManager.Instance.CurrentCaptain, OnOfficerCardPressed);
-                // Mappings are never removed, so an officer ID keeps pointing at the card it was
-                // first shown on.
-                if (!_idToOfficerCard.ContainsKey(PlayerManager.Instance.CurrentCaptain.ID))
-                    _idToOfficerCard.Add(PlayerManager.Instance.CurrentCaptain.ID, OfficersCardList[0]);
+                // Mappings are set on every refresh, so an officer ID points at the card it is
+                // shown on now.
+                _idToOfficerCard[PlayerManager.Instance.CurrentCaptain.ID] = OfficersCardList[0];
             }
             else
             {
@@ -179,8 +178,7 @@ namespace LanleVan.OrionTrail.UI
                 {
                     OfficersCardList[i].gameObject.SetActive(true);
                     OfficersCardList[i].SetData(PlayerManager.Instance.CurrentOfficers[i - 1], OnOfficerCardPressed);
-                    if (!_idToOfficerCard.ContainsKey(PlayerManager.Instance.CurrentOfficers[i - 1].ID))
-                        _idToOfficerCard.Add(PlayerManager.Instance.CurrentOfficers[i - 1].ID, OfficersCardList[i]);
+                    _idToOfficerCard[PlayerManager.Instance.CurrentOfficers[i - 1].ID] = OfficersCardList[i];
                 }
                 else
                 {

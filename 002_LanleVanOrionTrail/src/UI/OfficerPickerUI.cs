@@ -47,8 +47,8 @@ namespace LanleVan.OrionTrail.UI
 
             BaseSingletonManager<UIManager>.Instance.MainMenu.UpdateHUD();
             // On an away mission only one page is shown, so after the first pick the picker
-            // closes.
-            if (_currentPage + 1 > _maxPages || (BaseSingletonManager<MissionManager>.Instance.AwayMissionActive && _currentPage > 0)) 
+            // closes; it also closes once no ids are left for the page.
+            if (_currentPage + 1 > _maxPages || _currentPage * _officersPerPage >= _ids.Count || (BaseSingletonManager<MissionManager>.Instance.AwayMissionActive && _currentPage > 0)) 
             {
                 Hide();
                 return;
@@ -58,9 +58,9 @@ namespace LanleVan.OrionTrail.UI
             for (int i = 0; i < OfficerCardList.Count; i++)
             {
                 Debug.Log("Officer #" + i);
-                // Cards past the third, or past the number of ids, are left as they were, and the
-                // method returns before the page counter moves on.
-                if (i < _officersPerPage && i < _ids.Count)
+                // Cards past the third are left as they were; a card of this page past the last id
+                // is hidden, so no officer from an earlier page can be picked from it.
+                if (i < _officersPerPage && _currentPage * _officersPerPage + i < _ids.Count)
                 {
                     // Away missions always read the first ids, because only one page is ever shown
                     // for them.
@@ -69,14 +69,15 @@ namespace LanleVan.OrionTrail.UI
                     else 
                         officer = BaseSingletonManager<InventoryManager>.Instance.Officers.GetItem(_ids[_currentPage * _officersPerPage + i]);
 
+                    OfficerCardList[i].gameObject.SetActive(true);
                     OfficerCardList[i].SetData(officer, OnButtonClicked);
                 }
+                else if (i < _officersPerPage)
+                    OfficerCardList[i].gameObject.SetActive(false);
                 else
-                    return;
+                    break;
 
             }
-            // Only reached when every card was filled, because the loop returns as soon as it runs
-            // out of ids or cards.
             _currentPage++;
         }
 

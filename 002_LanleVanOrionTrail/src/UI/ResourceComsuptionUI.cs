@@ -17,8 +17,7 @@ namespace LanleVan.OrionTrail.UI
 
         public void Awake()
         {
-            // Both animation groups start hidden and are expected to be turned on by the
-            // animations themselves.
+            // Both animation groups start hidden; each is turned on when its animation plays.
             FuelComsuptionParent.gameObject.SetActive(false);
             FoodComsuptionParent.gameObject.SetActive(false);
         }
@@ -26,6 +25,7 @@ namespace LanleVan.OrionTrail.UI
         public void PlayLoseFuelAnimation()
         {
             this.gameObject.SetActive(true);
+            FuelComsuptionParent.SetActive(true);
 
             // Clip names are built from a prefix plus AnimationName, so the Animation component
             // needs clips named to match, for example "Fuel" + AnimationName.
@@ -36,6 +36,7 @@ namespace LanleVan.OrionTrail.UI
         public void PlayLoseFoodAnimation()
         {
             this.gameObject.SetActive(true);
+            FoodComsuptionParent.SetActive(true);
             FoodIcon.gameObject.SetActive(true);
             CrewIcon.gameObject.SetActive(false);
 
@@ -46,6 +47,7 @@ namespace LanleVan.OrionTrail.UI
         public void PlayLoseCrewAnimation()
         {
             this.gameObject.SetActive(true);
+            FoodComsuptionParent.SetActive(true);
             FoodIcon.gameObject.SetActive(false);
             CrewIcon.gameObject.SetActive(true);
 

@@ -59,9 +59,13 @@ namespace LanleVan.OrionTrail.UI
 
         /// <summary>
         /// Builds CapBarCount ticks spaced HorizontalOffset apart, so tick i sits at x = i *
-        /// HorizontalOffset; calling it again adds new children without removing the old ones.
+        /// HorizontalOffset; calling it again first destroys the ticks it built before.
         /// </summary>
         public void Initialize() {
+            if (_barList != null)
+                foreach (Image old in _barList)
+                    if (old != null)
+                        DestroyImmediate(old.gameObject);
             _barList = new List<Image>();
 
             for (int i = 0; i < CapBarCount; i++)

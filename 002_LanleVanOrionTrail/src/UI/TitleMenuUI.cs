@@ -58,14 +58,14 @@ namespace LanleVan.OrionTrail.UI
 			while (!anyKeyPressed && !clickDetected)
 			{
 				newAlpha = PressAnyKey.canvasRenderer.GetAlpha();
-				// Exact float compares only succeed once CrossFadeAlpha has fully reached its
-				// target, so each fade finishes before the next one starts.
-				if (brighten && newAlpha == lightAlpha)
+				// The compares succeed only once CrossFadeAlpha has reached its target, within
+				// float rounding, so each fade finishes before the next one starts.
+				if (brighten && Mathf.Approximately(newAlpha, lightAlpha))
 				{
 					PressAnyKey.CrossFadeAlpha(darkAlpha, duration, false);
 					brighten = !brighten;
 				}
-				else if (!brighten && newAlpha == darkAlpha)
+				else if (!brighten && Mathf.Approximately(newAlpha, darkAlpha))
 				{
 					PressAnyKey.CrossFadeAlpha(lightAlpha, duration, false);
 					brighten = !brighten;

@@ -48,7 +48,7 @@ namespace LanleVan.OrionTrail.UI {
         {
             // Builds the instance on demand, so callers can use it before this object's Awake has
             // run.
-            if (!_instantiated)
+            if (!_instantiated || _instance == null)
             {
                 Instantiate();
             }
@@ -58,7 +58,8 @@ namespace LanleVan.OrionTrail.UI {
 
         private void Instantiate()
         {
-            if (Prefab != null && !_instantiated)
+            // An instance destroyed by other code counts as missing, so it is made again.
+            if (Prefab != null && (!_instantiated || _instance == null))
             {
                 //Look if Instance already exists near this, maybe from saved Scene
                 if (this.transform.childCount != 0)
