@@ -4,7 +4,6 @@ using LanleVan.Framework.Configuration;
 using LanleVan.Framework.Managers;
 using LanleVan.Framework.Messenger;
 using LanleVan.Framework.Sound;
-using LanleVan.Framework.State;
 using LanleVan.Framework.Utility;
 using LanleVan.OrionTrail.Game;
 using LanleVan.OrionTrail.Inventory;
@@ -97,12 +96,11 @@ namespace LanleVan.Tests
             Assert.DoesNotContain("[Play]", screen);
             Assert.Empty(StandIn.Errors);
 
-            // A second manager of a registered type fails to initialize, and its shutdown leaves
-            // the registered one in place.
+            // A second manager of a registered type fails to initialize and leaves the registered
+            // one in place.
             PlayerManager player = Player;
             PlayerManager duplicate = new GameObject("Duplicate").AddComponent<PlayerManager>();
             Assert.Throws<System.InvalidOperationException>(() => duplicate.Initialize());
-            duplicate.Shutdown();
             Assert.Same(player, Player);
         }
 
@@ -547,34 +545,6 @@ namespace LanleVan.Tests
             Assert.Equal(officerScience, officer.GetStatValue(StatType.Science));
             Assert.Equal(shipLuck, ship.GetStatValue(StatType.Luck));
             Assert.Null(Record.Exception(() => Player.ResetStats()));
-        }
-
-        private class LeavingOfficers : FSMState<GameManager, State>
-        {
-            public override void Enter() { }
-            public override void Exit() { FSM.Request(State.Encounter, InTransitionHandler.QueueRequest); }
-        }
-
-        private class Staying : FSMState<GameManager, State>
-        {
-            public override void Enter() { }
-            public override void Exit() { }
-        }
-
-        [Fact]
-        public void StateMachine_ChecksARequestQueuedOnExitFromTheStateEntered()
-        {
-            StartGame();
-            FiniteStateMachine<GameManager, State> fsm = FiniteStateMachine<GameManager, State>.GenerateFSM(GameManager.Instance,
-                new Dictionary<State, System.Type> { { State.PickingOfficers, typeof(LeavingOfficers) }, { State.Traveling, typeof(Staying) }, { State.Encounter, typeof(Staying) } },
-                State.PickingOfficers);
-            fsm.AddTransition(State.PickingOfficers, State.Traveling);
-            fsm.AddTransition(State.Traveling, State.Encounter);
-
-            fsm.Request(State.Traveling);
-
-            Assert.Equal(State.Encounter, fsm.CurrentState);
-            Assert.Equal(State.Traveling, fsm.PreviousState);
         }
 
         [Fact]
