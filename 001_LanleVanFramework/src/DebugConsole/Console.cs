@@ -306,7 +306,7 @@ namespace LanleVan.Framework.DebugConsole
                 if (cmd.HasReturnValue)
                     OutputResult(returnVal);
             }
-            catch (BadEnumValueException ex)
+            catch (Exception ex) when (ex is BadEnumValueException || ex is OverflowException)
             {
                 LogError("Bad Input: {0}", ex.Message);
 
@@ -317,13 +317,6 @@ namespace LanleVan.Framework.DebugConsole
             catch (FormatException)
             {
                 LogError("Bad Input: The specified parameters are not the correct data types.");
-
-                if (cmdInfo != null && cmd != null)
-                    LogError("Command Usage: {0} {1}", cmdInfo.Command, cmd);
-            }
-            catch (OverflowException ex)
-            {
-                LogError("Bad Input: {0}", ex.Message);
 
                 if (cmdInfo != null && cmd != null)
                     LogError("Command Usage: {0} {1}", cmdInfo.Command, cmd);
