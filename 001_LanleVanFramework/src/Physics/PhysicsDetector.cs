@@ -69,7 +69,7 @@ namespace LanleVan.Framework.Physics
         /// Only MonoBehaviour scripts are checked, and types must match exactly, so subclasses and
         /// built-in components never count.
         /// </summary>
-        public bool HasAnyLegalComponent(GameObject go, Type[] t)
+        public bool HasAnyLegalComponent(GameObject go, Type[] types)
         {
             //Get All Attached Components
             MonoBehaviour[] foundComponents = go.GetComponents<MonoBehaviour>();
@@ -77,8 +77,8 @@ namespace LanleVan.Framework.Physics
             //Check All Attached Components
             for (int i = 0; i < foundComponents.Length; i++)
             {
-                for (int n = 0; n < t.Length; n++)
-                    if (foundComponents[i].GetType() == t[n])
+                for (int n = 0; n < types.Length; n++)
+                    if (foundComponents[i].GetType() == types[n])
                         return true;
             }
             return false;

@@ -54,10 +54,10 @@ namespace LanleVan.Framework.Sound
             audioLevelTable.Clear();
         }
 
-        public void Add(string strKey, AudioClipSettings fVal)
+        public void Add(string strKey, AudioClipSettings settings)
         {
             // Throws if strKey is already present.
-            audioLevelTable.Add(strKey, fVal);
+            audioLevelTable.Add(strKey, settings);
         }
 
         public void Remove(string strKey)

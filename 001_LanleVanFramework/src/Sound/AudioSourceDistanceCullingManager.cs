@@ -31,15 +31,15 @@ namespace LanleVan.Framework.Sound
             _audioSourcesToCheck.Clear();
             
             AudioSource[] sources = (AudioSource[])FindObjectsOfType(typeof(AudioSource));
-            foreach(AudioSource oldSource in sources) 
+            foreach(AudioSource source in sources) 
             {
                 // ignore the level handle's own source
                 // check for clip. if there is not clip in there we do not need it either
-                if (oldSource.clip != null ) 
+                if (source.clip != null ) 
                 {
-                    if (!oldSource.gameObject.name.Equals("_levelHandle") && oldSource.loop == true && oldSource.enabled) 
+                    if (!source.gameObject.name.Equals("_levelHandle") && source.loop == true && source.enabled) 
                     {
-                        _audioSourcesToCheck.Add(oldSource);
+                        _audioSourcesToCheck.Add(source);
                     }
                 }
             }

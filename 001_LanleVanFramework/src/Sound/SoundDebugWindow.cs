@@ -13,7 +13,7 @@ namespace LanleVan.Framework.Sound
     {
         private float scaleFactor = 3;
 
-        private GUIStyle fontSize = null;
+        private GUIStyle labelStyle = null;
 
         private const string gameObjectName = "SoundDebugWindow";
 
@@ -83,10 +83,10 @@ namespace LanleVan.Framework.Sound
         /// </summary>
         void DrawAudioState(AudioState s, bool isHead, float x){
             // The style is built once on first draw and reused.
-            if (fontSize == null)
+            if (labelStyle == null)
             {
-                fontSize = new GUIStyle();
-                fontSize.fontSize = 20;
+                labelStyle = new GUIStyle();
+                labelStyle.fontSize = 20;
             }
 
             // With scaleFactor 3, a Percent of 0.5 gives a 150 px bar.
@@ -103,8 +103,8 @@ namespace LanleVan.Framework.Sound
 
             OnGUIUtils.DrawBox(new Rect(x, Screen.height - 30 * scaleFactor, 50 * scaleFactor, 20 * scaleFactor), "", Color.white, Color.black);
             OnGUIUtils.DrawBox(new Rect(x, Screen.height - 20 * scaleFactor, 50 * scaleFactor, 20 * scaleFactor), "", Color.white, Color.black);
-            GUI.Label(new Rect(x, Screen.height - 30 * scaleFactor, 50 * scaleFactor, 20 * scaleFactor), name, fontSize);
-            GUI.Label(new Rect(x, Screen.height - 20 * scaleFactor, 50 * scaleFactor, 20 * scaleFactor), "" + vol, fontSize);
+            GUI.Label(new Rect(x, Screen.height - 30 * scaleFactor, 50 * scaleFactor, 20 * scaleFactor), name, labelStyle);
+            GUI.Label(new Rect(x, Screen.height - 20 * scaleFactor, 50 * scaleFactor, 20 * scaleFactor), "" + vol, labelStyle);
         }
 
         void OnGUI()

@@ -253,8 +253,7 @@ namespace LanleVan.Framework.Sound {
         }
 
         public float GetCurrentMusicTargetVolume() {
-            AudioState state = musicStateQueue.GetHeadElement();
-            return state.TargetVolume;
+            return musicStateQueue.GetHeadElement().TargetVolume;
         }
 
         public float GetCurrentMusicTime() {
@@ -323,17 +322,15 @@ namespace LanleVan.Framework.Sound {
         public void FadeToMusic(MusicSequence seq, float position, float time, float targetVolume) {
             // Matching is by clips, so asking again for the same sequence does not restart it
             // while it plays (a finished one has no clip left).
-            if (musicStateQueue.GetHeadElement().Clip != null && musicStateQueue.GetHeadElement().Sequence.HasSameClips(seq as object)) {
+            if (musicStateQueue.GetHeadElement().Clip != null && musicStateQueue.GetHeadElement().Sequence.HasSameClips(seq)) {
                 Log.Debug("Already playing music " + seq);
                 return;
             }
 
-            float vol = targetVolume;
-
             // Takes the other slot of the two-element queue, which then becomes the head; every
             // other state fades out over the same time, giving a crossfade.
             AudioState newState = musicStateQueue.GetNextElement();
-            newState.Start(seq, position, time, vol, false);
+            newState.Start(seq, position, time, targetVolume, false);
 
             for (int i = 0; i != musicStateQueue.Count; ++i) {
                 AudioState state = musicStateQueue.Get(i);
@@ -665,7 +662,7 @@ namespace LanleVan.Framework.Sound {
             // associated AudioTypeCollection
             foreach (AudioTypes type in Enum.GetValues(typeof(AudioTypes))) {
                 _audioTypesToCollections[(int)type] = new AudioTypeCollection();
-                _audioTypesToCollections[(int)type].audioType = (AudioTypes)type;
+                _audioTypesToCollections[(int)type].audioType = type;
 
                 // load our initial values via their audio types via PlayerPrefs
                 Volume(type, PlayerPrefs.GetFloat(string.Format("SoundManager_{0}Volume", type.ToString()), 1.0f));
