@@ -192,7 +192,7 @@ namespace LanleVan.Framework.CommandBar
 			_barHeight = (Screen.height / 11);
 
 			// Set bar height to minimum needed to display
-			int NEED_HEIGHT = (int)(OnGUIUtils.BUTTON_HEIGHT * 2 + GAP);
+			int NEED_HEIGHT = OnGUIUtils.BUTTON_HEIGHT * 2 + GAP;
 			if (_barHeight < NEED_HEIGHT)
 				_barHeight = NEED_HEIGHT;
 

@@ -82,8 +82,7 @@ namespace LanleVan.Framework.Configuration
                 return null;
             else
             {
-                ConfigSettings asset = _settings[typeof(T)];
-                return asset as T;
+                return _settings[typeof(T)] as T;
             }
         }
 

@@ -243,12 +243,12 @@ namespace LanleVan.Framework.DebugConsole
             GUI.skin.verticalSliderThumb = _thumbStyle;
 
             // y needs to be 0 as top (largest value), because slider's top is 0
-            var sliderPos = ((float)_msgHistoryPosition);
-            var heightOfScrollbarThumb = 0f;
-            // The top value is passed as _msgHistoryPosition and the bottom as the message count,
-            // so dragging down scrolls toward older lines.
+            var sliderPos = _msgHistoryPosition;
+            var bottomValue = 0f;
+            // The message count is the top value and 0 the bottom, so dragging up scrolls toward
+            // older lines.
             float scrollbarReturnVal = GUI.VerticalSlider(new Rect(Screen.width - BorderOffset - _scrollbarWidth, BorderOffset, _scrollbarWidth, scrollbarHeight),
-                sliderPos, Console.MessageHistory.Count, heightOfScrollbarThumb);
+                sliderPos, Console.MessageHistory.Count, bottomValue);
             GUI.skin.verticalSlider = oldScrollbarSkin;
             GUI.skin.verticalSliderThumb = oldThumbSkin;
             GUI.enabled = true;
