@@ -7,9 +7,9 @@ namespace LanleVan.Framework.Extensions
 		/// <summary>
 		/// Rejects negative indices as well as those at or past Length.
 		/// </summary>
-		public static bool IsIndexInBounds(this Array a, int index)
+		public static bool IsIndexInBounds(this Array array, int index)
 		{
-			return (index >= 0 && index < a.Length);
+			return (index >= 0 && index < array.Length);
 		}
 
 		/// <summary>

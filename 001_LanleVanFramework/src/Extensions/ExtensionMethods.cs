@@ -13,16 +13,16 @@ namespace LanleVan.Framework.Extensions
         /// Creates a duplicate instance of a serializable object by using serialization.
         /// </summary>
         /// <typeparam name="T">The type the object to duplicate.</typeparam>
-        /// <param name="a">The object to duplicate.</param>
+        /// <param name="source">The object to duplicate.</param>
         /// <returns>A new instance of an object that is a duplicate copy of the original.</returns>
-        public static T DeepClone<T>(this T a)
+        public static T DeepClone<T>(this T source)
         {
             // Every object in the graph must be marked Serializable, or Serialize throws. Unity
             // objects such as MonoBehaviour cannot be cloned this way.
             using (MemoryStream stream = new MemoryStream())
             {
                 BinaryFormatter formatter = new BinaryFormatter();
-                formatter.Serialize(stream, a);
+                formatter.Serialize(stream, source);
                 // The stream is rewound so that Deserialize reads from the start.
                 stream.Position = 0;
                 return (T) formatter.Deserialize(stream);

@@ -59,8 +59,7 @@ public class PrefabInstancePool<T> where T : MonoBehaviour
 
         for (var i = 0; i < startSize; ++i)
         {
-            T mb = CreateInstance();
-            PushInstance(mb);
+            PushInstance(CreateInstance());
         }
     }
 

@@ -311,8 +311,8 @@ namespace LanleVan.Framework.Managers
                     // Remaining clip time in seconds; e.g. length 2, speed 0.5 gives 4 s, and
                     // normalizedTime 0.25 leaves 3 s.
                     float clipTime = (animState.length / animState.speed);
-                    float dt = animState.normalizedTime * clipTime;
-                    float timeLeft = clipTime - dt;
+                    float elapsed = animState.normalizedTime * clipTime;
+                    float timeLeft = clipTime - elapsed;
 
                     Log.Debug("Setting effect:" + instance.name + " to live for " + timeLeft);
                     foreach (var child in critChildEffects)

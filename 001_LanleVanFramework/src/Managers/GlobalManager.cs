@@ -81,7 +81,7 @@ namespace LanleVan.Framework.Managers
 
         public static T Register<T>() where T : Component, IBaseManager
         {
-            return Register<T>((GameObject)null);
+            return Register<T>(null);
         }
 
         public static bool IsRegistered<T>() where T : Component, IBaseManager

@@ -60,8 +60,7 @@ namespace LanleVan.Framework.Utility
 			_hideOnPush = hideOnPush;
 			for (int idx = 0; idx < startSize; idx++)
 			{
-				T item = CreateInstance();
-				PushInstance(item);
+				PushInstance(CreateInstance());
 			}
 			
 		}

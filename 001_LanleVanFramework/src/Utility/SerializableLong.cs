@@ -55,8 +55,7 @@ namespace LanleVan.Framework.Utility
 		{
 			Guid guid = Guid.NewGuid();
 			// Only the first 8 of the GUID's 16 bytes are used.
-			SerializableLong id = new SerializableLong(BitConverter.ToUInt64(guid.ToByteArray(), 0));
-			return id;	
+			return new SerializableLong(BitConverter.ToUInt64(guid.ToByteArray(), 0));
 		}
 
 		#region Compare operators

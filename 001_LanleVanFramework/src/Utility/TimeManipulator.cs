@@ -14,10 +14,10 @@ namespace LanleVan.Framework.Utility
 		public float seconds;
 		public float targetTimeScale;
 
-		public TimeLerpData(float s, float ts)
+		public TimeLerpData(float seconds, float targetTimeScale)
 		{
-			this.seconds = s;
-			this.targetTimeScale = ts;
+			this.seconds = seconds;
+			this.targetTimeScale = targetTimeScale;
 		}
 	}
 	
