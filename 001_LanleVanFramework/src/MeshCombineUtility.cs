@@ -195,30 +195,30 @@ public class MeshCombineUtility
 
 							Debug.Log("MeshCombineUitlity: Object " + combine.gameObjectName + " starting to combine!");
 
-							int[] s = new int[0];
+							int[] strip = new int[0];
 
 							if (stripDest != 0)
 							{
 								if ((stripDest & 1) == 1)
 								{
 									strips[stripDest] = strips[stripDest - 1];
-									strips[stripDest + 1] = s[0] + offset;
-									strips[stripDest + 2] = s[0] + offset;
+									strips[stripDest + 1] = strip[0] + offset;
+									strips[stripDest + 2] = strip[0] + offset;
 									stripDest = stripDest + 3;
 								}
 								else
 								{
 									strips[stripDest] = strips[stripDest - 1];
-									strips[stripDest + 1] = s[0] + offset;
+									strips[stripDest + 1] = strip[0] + offset;
 									stripDest = stripDest + 2;
 								}
 							}
-							for (int i = 0; i < s.Length; i++)
+							for (int i = 0; i < strip.Length; i++)
 							{
-								strips[i + stripDest] = s[i] + offset;
+								strips[i + stripDest] = strip[i] + offset;
 							}
 
-							stripDest = stripDest + s.Length;
+							stripDest = stripDest + strip.Length;
 						}
 						catch
 						{

@@ -32,10 +32,8 @@ namespace LanleVan.Framework.Batching
 			Gizmos.color = realGizmoColor;
 			Gizmos.DrawCube(transform.position, transform.localScale);
 
-			ChildBatchingBounds child;
-			foreach (ChildBatchingBounds childBound in childBoundsArray)
+			foreach (ChildBatchingBounds child in childBoundsArray)
 			{
-				child = childBound;
 				// The calling child already drew itself at full colour, so it is skipped here.
 				if (child != callingChild)
 				{

@@ -118,8 +118,8 @@ namespace LanleVan.Framework.DataFilters
 					{
 						// Truncating: lerping 10 to 4 over 2 s gives 7 at 1 s; the exact target is
 						// set once time elapses.
-						float time = Mathf.Lerp(lerpStartMaxLength[i], targetMaxLength[i], (Time.time - lerpStartTime) / lerpTotalTime);
-						newCurrentMaxLength[i] = (int)time;
+						float lerpedLength = Mathf.Lerp(lerpStartMaxLength[i], targetMaxLength[i], (Time.time - lerpStartTime) / lerpTotalTime);
+						newCurrentMaxLength[i] = (int)lerpedLength;
 					}
 
 					CurrentMaxLength = newCurrentMaxLength;
@@ -200,7 +200,7 @@ namespace LanleVan.Framework.DataFilters
 			float total = 0;
 			foreach (float v in history[i])
 			{
-				total += (float)v;
+				total += v;
 			}
 			return total / history[i].Count;
 		}

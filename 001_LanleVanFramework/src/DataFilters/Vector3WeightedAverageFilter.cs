@@ -27,8 +27,7 @@ namespace LanleVan.Framework.DataFilters
 
 			foreach (float value in history[i])
 			{
-				float v = (float)value;
-				total += current_weight * v;
+				total += current_weight * value;
 				total_weight += current_weight;
 				current_weight++;
 			}
@@ -50,9 +49,8 @@ namespace LanleVan.Framework.DataFilters
 			float y = 0;
 			foreach (float value in history[i])
 			{
-				float v = (float)value;
-				x += weight * Mathf.Sin(Mathf.Deg2Rad * v);
-				y += weight * Mathf.Cos(Mathf.Deg2Rad * v);
+				x += weight * Mathf.Sin(Mathf.Deg2Rad * value);
+				y += weight * Mathf.Cos(Mathf.Deg2Rad * value);
 				weights += weight;
 				weight++;
 			}

@@ -53,18 +53,18 @@ namespace LanleVan.Framework.Graphics
 			// Corners run top-left, top-right, bottom-right, bottom-left; both arrays must share
 			// this order so the connecting loop joins matching corners.
 			farPoints = new Vector3[] {
-				new Vector3 (-farPlaneWidth, farPlaneHeight, (float)farPlane),
-				new Vector3 (farPlaneWidth, farPlaneHeight, (float)farPlane),
-				new Vector3 (farPlaneWidth, -farPlaneHeight, (float)farPlane),
-				new Vector3 (-farPlaneWidth, -farPlaneHeight, (float)farPlane)
+				new Vector3 (-farPlaneWidth, farPlaneHeight, farPlane),
+				new Vector3 (farPlaneWidth, farPlaneHeight, farPlane),
+				new Vector3 (farPlaneWidth, -farPlaneHeight, farPlane),
+				new Vector3 (-farPlaneWidth, -farPlaneHeight, farPlane)
 			};
 			
 			Vector3[] nearPoints;
 			nearPoints = new Vector3[] {
-				new Vector3 (-nearPlaneWidth, nearPlaneHeight, (float)nearPlane),
-				new Vector3 (nearPlaneWidth, nearPlaneHeight, (float)nearPlane),
-				new Vector3 (nearPlaneWidth, -nearPlaneHeight, (float)nearPlane),
-				new Vector3 (-nearPlaneWidth, -nearPlaneHeight, (float)nearPlane)
+				new Vector3 (-nearPlaneWidth, nearPlaneHeight, nearPlane),
+				new Vector3 (nearPlaneWidth, nearPlaneHeight, nearPlane),
+				new Vector3 (nearPlaneWidth, -nearPlaneHeight, nearPlane),
+				new Vector3 (-nearPlaneWidth, -nearPlaneHeight, nearPlane)
 			};
 
 			// Apply postion matrix so we use object coordinates and not world coordinates

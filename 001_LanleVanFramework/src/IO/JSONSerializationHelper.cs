@@ -73,18 +73,14 @@ namespace LanleVan.Framework.IO
 			using ( TextReader reader = new StreamReader(filename) )
 			{
 				JsonReader r = new JsonReader(reader);
-				T o = r.Deserialize<T>();
-				
-				return o;
+				return r.Deserialize<T>();
 			}	
 		}
 	
 		public static T Deserialize<T>(string text) where T : new()
 		{
 			JsonReader r = new JsonReader(text);
-			T o = r.Deserialize<T>();
-			
-			return o;
+			return r.Deserialize<T>();
 		}
 	}
 }

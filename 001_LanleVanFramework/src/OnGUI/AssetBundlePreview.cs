@@ -198,19 +198,19 @@ public class AssetBundlePreview : MonoBehaviour
                 bounds.Encapsulate(tempRend.bounds);
             }
 
-            var maxSide = bounds.size;
+            var boundsSize = bounds.size;
 
-            var size = maxSide.x;
-            size = Mathf.Max(size, maxSide.y);
-            size = Mathf.Max(size, maxSide.z);
+            var size = boundsSize.x;
+            size = Mathf.Max(size, boundsSize.y);
+            size = Mathf.Max(size, boundsSize.z);
             // Distance at which the largest side fills half the field of view; at 45° the divisor
             // is sin(22.5°) ≈ 0.383, so a 2-unit object puts the camera about 5.2 units away.
             var distance = size / (Mathf.Sin(cam.fieldOfView * Mathf.Deg2Rad / 2));
 
             // Not normalised; rotation 0.3 gives a direction of length about 1.04, tilted slightly
             // upward.
-            var angle = new Vector3(0, rotation, 1);
-            var newPos = angle * distance * zoom + bounds.center;
+            var direction = new Vector3(0, rotation, 1);
+            var newPos = direction * distance * zoom + bounds.center;
 
             var light = previewCam.AddComponent<Light>();
             light.type = LightType.Directional;

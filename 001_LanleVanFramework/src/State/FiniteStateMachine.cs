@@ -315,13 +315,13 @@ namespace LanleVan.Framework.State
             _requestedStateQueue = new List<TEnum>();
             
             // By default, transition from state -> state is always legal.
-            foreach (TEnum s in Enum.GetValues(typeof(TEnum)))
+            foreach (TEnum state in Enum.GetValues(typeof(TEnum)))
             {
                 // Every pair starts illegal except a state to itself; AddTransition must open each
                 // other path.
-                _transitions[s] = new Dictionary<TEnum, bool>();
-                foreach (TEnum s1 in Enum.GetValues(typeof(TEnum)))
-                    ChangeTransition(s, s1, s.Equals(s1));
+                _transitions[state] = new Dictionary<TEnum, bool>();
+                foreach (TEnum toState in Enum.GetValues(typeof(TEnum)))
+                    ChangeTransition(state, toState, state.Equals(toState));
             }
         }
 

@@ -37,7 +37,7 @@ namespace LanleVan.Librariana.Characters.Curiosos
 				}
 
 				// Any nonzero int parameter counts as true.
-				bool parentTransform = ((ae.intParameter == 0) ? false : true);
+				bool reparent = ((ae.intParameter == 0) ? false : true);
 
 				EffectsManager.Instance.OneShot(
 					ae.objectReferenceParameter as GameObject,
@@ -45,7 +45,7 @@ namespace LanleVan.Librariana.Characters.Curiosos
 					parent.position,
 					parent.rotation,
 					null,
-					parentTransform,
+					reparent,
 					parent,
 					(ae.floatParameter > 0),
 					ae.animationState
