@@ -83,10 +83,6 @@ namespace LanleVan.OrionTrail.Game
 		
 		private void InitFSM()
 		{
-			// o and context both refer to this instance; the machine gets this manager as the
-			// context for every state.
-			GameManager o = this;
-			GameManager context = this;
 			Dictionary<GameState, Type> states = new Dictionary<GameState, Type>();
 			
 			states.Add(GameState.Off, typeof(OffState));
@@ -104,7 +100,7 @@ namespace LanleVan.OrionTrail.Game
 			
 			// Every GameState value needs an entry in the dictionary, or requesting that state has
 			// no class to build.
-			o._fsm = FiniteStateMachine<GameManager, GameState>.GenerateFSM(context, states, GameState.Off);
+			_fsm = FiniteStateMachine<GameManager, GameState>.GenerateFSM(this, states, GameState.Off);
 
 			// The machine only allows a state to itself until a transition is added, so every path
 			// the game requests is opened here.

@@ -31,7 +31,7 @@ namespace LanleVan.OrionTrail.Game
         {
             // Creates a new empty object to house all the game manager and give our managers a place
             // to hang out (and update and such).    
-            GameObject _object = new GameObject("_managers");
+            GameObject managers = new GameObject("_managers");
         
         
             // Now we tell the Global manager to register all our game-level systems.
@@ -41,13 +41,13 @@ namespace LanleVan.OrionTrail.Game
             // 
             // They will then properly show up under the Global Mananger's component inspector
             // in the editor. Use this to register anonther Manager that is a MonoBehaviour.
-            GlobalManager.Register<SoundManager>(_object);
-            GlobalManager.Register<AudioClipSettingsManager>(_object);
-            GlobalManager.Register<GameManager>(_object);
-            GlobalManager.Register<UIManager>(_object);
-            GlobalManager.Register<PlayerManager>(_object);
-            GlobalManager.Register<InventoryManager>(_object);
-            GlobalManager.Register<MissionManager>(_object);
+            GlobalManager.Register<SoundManager>(managers);
+            GlobalManager.Register<AudioClipSettingsManager>(managers);
+            GlobalManager.Register<GameManager>(managers);
+            GlobalManager.Register<UIManager>(managers);
+            GlobalManager.Register<PlayerManager>(managers);
+            GlobalManager.Register<InventoryManager>(managers);
+            GlobalManager.Register<MissionManager>(managers);
 
             // Wait for all manager to report they are done.
             ManagerStatus _status = GlobalManager.CheckStatus();

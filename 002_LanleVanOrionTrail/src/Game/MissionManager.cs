@@ -631,13 +631,13 @@ namespace LanleVan.OrionTrail.Game
                     idx = UnityEngine.Random.Range(0, inventory.MasterListCount());
                     tries++;
                 }
-                Encounter temp = inventory.GetItem(idx);
-                if (temp != null)
+                Encounter encounter = inventory.GetItem(idx);
+                if (encounter != null)
                 {
                     // Only root encounters may start a sequence. Branch steps are reached through
                     // an outcome's NextStep, so a non-root pick is dropped and this slot stays
                     // empty.
-                    if (temp.IsRoot)
+                    if (encounter.IsRoot)
                     {
                         items.Add(inventory.GetItem(idx).ID);
                         idxs.Add(idx);

@@ -44,13 +44,13 @@ namespace LanleVan.OrionTrail.Inventory
         /// </summary>
         private void AddValue(ref List<CrewStats> list, StatType type, int value)
         {
-            CrewStats temp = new CrewStats();
-            temp.type = type;
-            temp.value = value;
+            CrewStats crewStats = new CrewStats();
+            crewStats.type = type;
+            crewStats.value = value;
 
             if (list == null)
                 list = new List<CrewStats>();
-            list.Add(temp);
+            list.Add(crewStats);
         }
 
         /// <summary>

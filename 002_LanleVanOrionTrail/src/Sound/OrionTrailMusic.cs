@@ -59,9 +59,7 @@ namespace LanleVan.OrionTrail.Sound
             // not cut it off.
             if (_currentPlayingClip != OpeningMusic)
             {
-                var volume = 1f;
-
-                PlayMusic(OpeningMusic, true, volume);
+                PlayMusic(OpeningMusic, true, 1f);
             }
         }
 
