@@ -131,19 +131,19 @@ namespace LanleVan.OrionTrail.UI
             int cap = 0;
             switch(type) {
 	            case StatType.Attack:
-                    cap = (int)PlayerManager.AttackCap;
+                    cap = PlayerManager.AttackCap;
                     break;
                 case StatType.Defense:
-                    cap = (int)PlayerManager.DefenseCap;
+                    cap = PlayerManager.DefenseCap;
                     break;
                 case StatType.Diplomacy:
-                    cap = (int)PlayerManager.DiplomacyCap;
+                    cap = PlayerManager.DiplomacyCap;
                     break;
                 case StatType.Luck:
-                    cap = (int)PlayerManager.LuckCap;
+                    cap = PlayerManager.LuckCap;
                     break;
                 case StatType.Science:
-                    cap = (int)PlayerManager.ScienceCap;
+                    cap = PlayerManager.ScienceCap;
                     break;
                 default:
                     break;

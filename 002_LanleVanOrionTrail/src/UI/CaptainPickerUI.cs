@@ -44,7 +44,7 @@ namespace LanleVan.OrionTrail.UI
 				card.gameObject.SetActive(true);
 			}
 			
-			Captain c;
+			Captain captain;
 			
 			for(int i = 0; i < CaptainsCardList.Count; i++)
 			{
@@ -52,8 +52,8 @@ namespace LanleVan.OrionTrail.UI
 				// visible; extra ids past the card count are ignored.
 				if(i < ids.Count)
 				{
-					c = InventoryManager.Instance.Captains.GetItem(ids[i]);
-					CaptainsCardList[i].SetData(c,OnButtonClicked);
+					captain = InventoryManager.Instance.Captains.GetItem(ids[i]);
+					CaptainsCardList[i].SetData(captain,OnButtonClicked);
 				}
 				else
 				{

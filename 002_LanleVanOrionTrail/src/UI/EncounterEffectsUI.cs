@@ -32,9 +32,9 @@ namespace LanleVan.OrionTrail.UI
         public void ParseAndSetImages(string str)
         {
             _targets = new Dictionary<string, List<string>>();
-            string[] strArray = str.Split(new char[] { ';' });
+            string[] phrases = str.Split(new char[] { ';' });
             Debug.Log(str);
-            foreach(string s in strArray)
+            foreach(string s in phrases)
             {
                 PopulateTargets(s);
             }
@@ -175,9 +175,9 @@ namespace LanleVan.OrionTrail.UI
             Debug.Log(str);
             Debug.Log("Populating Target List.");
             str = str.ToLower();
-            string[] strArray = str.Split(new char[] { ' ' });
+            string[] words = str.Split(new char[] { ' ' });
             
-            foreach (string s in strArray)
+            foreach (string s in words)
             {
                 Debug.Log(s);
 
@@ -200,9 +200,9 @@ namespace LanleVan.OrionTrail.UI
                     if (addKey)
                     {
                         Debug.Log("Adding " + s);
-                        List<string> val = new List<string>();
-                        val.Add(str);
-                        _targets.Add(s, val);
+                        List<string> phrases = new List<string>();
+                        phrases.Add(str);
+                        _targets.Add(s, phrases);
                     }
                     else
                     {
@@ -226,10 +226,9 @@ namespace LanleVan.OrionTrail.UI
                     }
 
                     Debug.Log("Adding ship");
-                    List<string> val = new List<string>();
-                    val.Add(str);
-                    string key = "ship";
-                    _targets.Add(key, val);
+                    List<string> phrases = new List<string>();
+                    phrases.Add(str);
+                    _targets.Add("ship", phrases);
                 }
             }
         }

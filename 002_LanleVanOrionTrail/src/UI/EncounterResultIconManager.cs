@@ -117,43 +117,43 @@ namespace LanleVan.OrionTrail.UI {
             int count = _outcomes.Count;
             Debug.Log("Outcomes detected: " + count);
 
-            List<int> list = new List<int>();
+            List<int> claimedSlots = new List<int>();
 
             foreach (var outcome in _outcomes) {
                 if (count == 1) {
                     // Slot and entry index are the same, so each slot always shows the outcome at
                     // that position in the list, whatever order the slots are filled in.
                     EnableIcon(0, 0);
-                    list.Add(0);
+                    claimedSlots.Add(0);
                 } else if (count == 2) {
-                    if (list.Contains(1)) {
+                    if (claimedSlots.Contains(1)) {
                         EnableIcon(0, 0);
-                        list.Add(0);
+                        claimedSlots.Add(0);
                     } else {
                         EnableIcon(1, 1);
-                        list.Add(1);
+                        claimedSlots.Add(1);
                     }
                 } else if (count == 3) {
-                    if (list.Contains(0)) {
-                        if (list.Contains(1)) {
+                    if (claimedSlots.Contains(0)) {
+                        if (claimedSlots.Contains(1)) {
                             
-                            if (list.Contains(2)) {
+                            if (claimedSlots.Contains(2)) {
                                 // Never reached with exactly three outcomes, since each pass adds
                                 // one slot.
                                 continue;
                             }
 
                             EnableIcon(2, 2);
-                            list.Add(2);
+                            claimedSlots.Add(2);
                         }
                         else {
                             EnableIcon(1, 1);
-                            list.Add(1);
+                            claimedSlots.Add(1);
                         }
                     }
                     else {
                         EnableIcon(0, 0);
-                        list.Add(0);
+                        claimedSlots.Add(0);
                     }
                 } else {
                     continue;

@@ -78,11 +78,11 @@ namespace LanleVan.OrionTrail.UI
             Total.text = (roll + bonus).ToString();
         }
 
-        public void SetDieRollVisible(bool b)
+        public void SetDieRollVisible(bool visible)
         {
             Debug.Log("Showing Die Roll");
-            StatRoll.gameObject.SetActive(b);
-            Total.gameObject.SetActive(b);
+            StatRoll.gameObject.SetActive(visible);
+            Total.gameObject.SetActive(visible);
         }
 
         /// <summary>

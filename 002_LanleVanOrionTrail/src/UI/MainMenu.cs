@@ -275,8 +275,8 @@ namespace LanleVan.OrionTrail.UI
                     OfficerCard cardToDismiss = _idToOfficerCard[_currentlySelectedOfficer.ID];
                     cardToDismiss.animation.Play("Dismiss");
                     _currentlySelectedOfficer = officer;
-                    OfficerCard cardToCause = _idToOfficerCard[officer.ID];
-                    cardToCause.animation.Play("BringIn");
+                    OfficerCard cardToBringIn = _idToOfficerCard[officer.ID];
+                    cardToBringIn.animation.Play("BringIn");
                 }
             }
         }

@@ -229,21 +229,18 @@ namespace LanleVan.OrionTrail.UI
                 // other reason, including crew loss, gets the abandoned-ship text.
                 if (reason.Contains("Fuel"))
                 {
-                    var reasonString = FailureDesc +
+                    MissionEndDescription.text = FailureDesc +
                                        " You've run out of fuel, and it doesn't look like anyone's going to stop to help out. You and the crew slowly starve to death. Bummer.";
-                    MissionEndDescription.text = reasonString;
                 }
                 else if (reason.Contains("Hull"))
                 {
-                    var reasonString = FailureDesc +
+                    MissionEndDescription.text = FailureDesc +
                                        " With one last shudder, your ship explodes. It'd be a pretty spectacular light show if you weren't on board.";
-                    MissionEndDescription.text = reasonString;
                 }
                 else
                 {
-                    var reasonString = FailureDesc +
+                    MissionEndDescription.text = FailureDesc +
                                        " With nobody left to run the ship, things begin to fall apart rapidly. Before long, you find yourself marooned on a passing asteroid.";
-                    MissionEndDescription.text = reasonString;
                 }
             }
             else

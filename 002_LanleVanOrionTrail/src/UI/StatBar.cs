@@ -71,12 +71,12 @@ namespace LanleVan.OrionTrail.UI
             for (int i = 0; i < CapBarCount; i++)
             {
                 GameObject tick = new GameObject("Tick_" + i);
-                RectTransform _rection = tick.AddComponent<RectTransform>();
+                RectTransform tickRect = tick.AddComponent<RectTransform>();
                 CanvasRenderer _renderer = tick.AddComponent<CanvasRenderer>();
                 Image img = tick.AddComponent<Image>();
                 img.sprite = EmptyBarTick;
 
-                _rection.sizeDelta = tickSize;
+                tickRect.sizeDelta = tickSize;
                 tick.transform.SetParent(this.transform);
                 tick.transform.position = this.transform.position;
                 tick.transform.localPosition = Vector3.zero;
@@ -87,7 +87,7 @@ namespace LanleVan.OrionTrail.UI
                 _barList.Add(img);
                 // The anchored position overrides the local position set above and is what finally
                 // places the tick.
-                _rection.anchoredPosition = new Vector2(i * HorizontalOffset, 0);
+                tickRect.anchoredPosition = new Vector2(i * HorizontalOffset, 0);
             }
 
             _initialized = true;

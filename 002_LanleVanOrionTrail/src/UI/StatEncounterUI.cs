@@ -80,18 +80,17 @@ namespace LanleVan.OrionTrail.UI
                 while (isPickingEncounter && primaryStatsIndex.Count < 3)
                 {
                     int newValue = Random.Range(0, statElements);
-                    // The flag is true when the pick is not yet in the list; despite its name, a
-                    // true value means "new".
-                    bool isInArray = true;
+                    // The flag is true when the pick is not yet in the list.
+                    bool isNew = true;
                     foreach (int item in primaryStatsIndex)
                     {
                         if (newValue == item) {
-                            isInArray = false;
+                            isNew = false;
                         }
                             
                     }
 
-                    if (isInArray) {
+                    if (isNew) {
                         primaryStatsIndex.Add(newValue);
                         
                     } 
@@ -201,7 +200,7 @@ namespace LanleVan.OrionTrail.UI
                 color = new Vector3(255, 255, 255);
 
             // Example: AttackRed (198,85,62) becomes about (0.776, 0.333, 0.243) with alpha 1.
-            return new Color((float)color.x / (float)255, (float)color.y / (float)255, (float)color.z / (float)255);
+            return new Color(color.x / 255, color.y / 255, color.z / 255);
         }
     }
 }

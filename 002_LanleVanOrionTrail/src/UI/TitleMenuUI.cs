@@ -136,7 +136,7 @@ namespace LanleVan.OrionTrail.UI
 		private IEnumerator ExpandCollapse(GameObject target, MenuAction menuAction, System.Action callback)
 		{
 			// 0.2 seconds for a full open or close.
-			float duration = 00.2f;
+			float duration = 0.2f;
 			float time = 0f;
 
 			float startValue; 
