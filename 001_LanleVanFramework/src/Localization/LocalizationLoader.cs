@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 using JsonFx.Json;
 using UnityEngine;
 
@@ -149,26 +148,12 @@ namespace LanleVan.Framework.Localization
 			return null;
 		}
 
+		/// <summary>
+		/// Same as Utility.StripOutComments, which does the work.
+		/// </summary>
 		public static string StripOutComments(string input)
 		{
-			var blockComments = @"/\*(.*?)\*/";
-			// A // comment on the last line, with no newline after it, is matched too.
-			var lineComments = @"//(.*?)(\r?\n|$)";
-
-			var strings = @"""((\\[^\n]|[^""\n])*)""";
-			var verbatimStrings = @"@(""[^""]*"")+";
-
-			string noComments = Regex.Replace(input,
-					blockComments + "|" + lineComments + "|" + strings + "|" + verbatimStrings,
-					me => {
-						if (me.Value.StartsWith("/*") || me.Value.StartsWith("//"))
-							return me.Value.StartsWith("//") && me.Value.EndsWith("\n") ? Environment.NewLine : "";
-						// Keep the literal strings
-						return me.Value;
-					},
-					RegexOptions.Singleline
-			);
-			return noComments;
+			return Utility.Utility.StripOutComments(input);
 		}
 
 		#endregion
